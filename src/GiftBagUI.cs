@@ -354,11 +354,13 @@ public class GiftBagUI : BaseUI, IDynamicUIRes
 
             string orderGo = data["orderGo"].ToString();
             string payNotify = string.Empty;
-            if (data.ContainsKey("begin"))
+            if (data.ContainsKey("agame_pay_notify"))
             {
                 payNotify = data["agame_pay_notify"].ToString();
             }
             string storeName = IAPManager.Recharge2IAPMap[rechData.ID.ToString()];
+            IAPManager.iapIdToOrderGoDict[storeName] = orderGo;
+            IAPManager.GetInstance().StartPurchase(rechData);
 #if UNITY_ANDROID
             AndroidInterfaces.CallSdkPay(Player.UID.ToString(), rechData.Name, rechData.Price, orderGo, rechData.ProductId);
 #endif

@@ -34,10 +34,10 @@ public class InputNameUI : BaseUI
 		}
 	}
 
-	private int charLimit = 15;
+	private int charLimit = 7;
 
 	/// <summary>
-	/// On english channels the limit stays 15 and the child named "Label" gets font size 50; the
+	/// On english channels the limit is raised from 7 to 15 and the child named "Label" gets font size 50; the
 	/// limit is copied to the input field here.
 	/// </summary>
 	void Start(){

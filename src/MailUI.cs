@@ -292,7 +292,7 @@ public class MailUI : BaseUI
 		{
 			attachmentRegion.SetActive(true);
 			// More than four rewards turns on both scroll arrows.
-			if(mailData.mailRewards.Count > 4){
+			if((mailData.mailRewards["type"] as JsonArray).Count > 4){
 				arrowIndicatorItem.UpdateArrow(true, true);
 			}else{
 				arrowIndicatorItem.UpdateArrow(false, false);

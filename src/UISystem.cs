@@ -288,8 +288,6 @@ public class UISystem : MonoBehaviour
     {
         bool result = true;
         int i = 0;
-        // With i at 0 this points at the top page; the check loop then reads the same index twice
-        // before moving down, because i is incremented only after the next lookup.
         int pageIndex = PageCount - i - 1;
         BaseUI currentPage = GetPageAt(pageIndex);
         while (PAGE_STACK.Count > 0 && currentPage != stopPage)
@@ -302,9 +300,9 @@ public class UISystem : MonoBehaviour
             result &= currentPage.FireCanEvent(currentPage.Event_CanQuitQueue);
 
             //查看下一个需要检查的页面
+            i++;
             pageIndex = PageCount - i - 1;
             currentPage = GetPageAt(pageIndex);
-            i++;
         }
         //如果中途没有被卡住,则执行关闭命令
         if (result)
@@ -326,17 +324,17 @@ public class UISystem : MonoBehaviour
         int i = 0;
         int pageIndex = PageCount - i - 1;
         BaseUI currentPage = GetPageAt(pageIndex);
-        // Checks pages from the top while more than leftCount would remain; a leftCount of zero or
-        // less asks every page.
+        // Checks pages from the top while more than leftCount would remain; a leftCount of zero
+        // asks every page.
         while (PAGE_STACK.Count > 0 && PageCount - i > leftCount)
         {
             //检查这个页面是否可以关闭,如果不可以,跳出
             result &= currentPage.FireCanEvent(currentPage.Event_CanQuitQueue);
 
             //查看下一个需要检查的页面
+            i++;
             pageIndex = PageCount - i - 1;
             currentPage = GetPageAt(pageIndex);
-            i++;
         }
         //如果中途没有被卡住,则执行关闭命令
         if (result)
@@ -570,7 +568,7 @@ public class UISystem : MonoBehaviour
         instance.inputNameUI.SetPageVisible(true);
         instance.inputNameUI.RenameType = type;
         instance.inputNameUI.PropId = propId;
-        if (type == RenameType.PlayerRename)
+        if (type == RenameType.NewName)
             instance.inputNameUI.ButtonRandomNameOnClick();
         return instance.inputNameUI;
     }
@@ -1137,8 +1135,7 @@ public class UISystem : MonoBehaviour
         staticFontToPathDict.Add(StaticFontEnum.FZL2JW, ArtResManager.FZL2JW_Res_Path);
         UIFont newFont2 = Resources.Load<UIFont>("Font/LTCHJ");
         staticFontDict.Add(StaticFontEnum.LTCHJ, newFont2);
-        // This entry registers the LTHJ path for LTCHJ as well, so both keys load the same bundle.
-        staticFontToPathDict.Add(StaticFontEnum.LTCHJ, ArtResManager.LTHJ_Res_Path);
+        staticFontToPathDict.Add(StaticFontEnum.LTCHJ, ArtResManager.LTCHJ_Res_Path);
         UIFont newFont3 = Resources.Load<UIFont>("Font/LTHJ");
         staticFontDict.Add(StaticFontEnum.LTHJ, newFont3);
         staticFontToPathDict.Add(StaticFontEnum.LTHJ, ArtResManager.LTHJ_Res_Path);

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The hidden object CoroutineTool runs its coroutines on.
+public class CoroutineRunner : MonoBehaviour
+{
+}

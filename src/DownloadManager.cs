@@ -1,0 +1,10 @@
+// Background downloads of art bundles; this build ships every bundle in StreamingAssets and the hot
+// data is fetched by AssetManager, so nothing is ever queued here.
+public class DownloadManager
+{
+    public static DownloadManager Instance { get; } = new DownloadManager();
+
+    public void Update()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+public class HelpTipDialog : AutoDialog
+{
+    public void SetContent(string title, string content)
+    {
+        SetContent(title, content, ConfirmStyle.NoButton);
+        anyTouchClose = true;
+    }
+}

@@ -1,0 +1,8 @@
+public class ProtectDialog : AutoDialog
+{
+    public void SetContent(string content, ConfirmStyle confirmStyle)
+    {
+        contentLabel.text = content;
+        SetConfirmStyle(confirmStyle);
+    }
+}

@@ -1,0 +1,3 @@
+public class RechargeActivity2UI : BaseUI
+{
+}

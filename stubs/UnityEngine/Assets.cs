@@ -1,0 +1,187 @@
+// Stands in for Unity's assets: Resources, AssetBundle (a JSON file {"AssetName": value}), blank textures, shaders, materials, clips.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; internal set; }
+        public int height { get; internal set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        internal byte[] png = new byte[0];
+
+        // Blank texture; a PNG keeps its bytes and its size from the IHDR header.
+        internal static Texture2D FromBytes(byte[] bytes)
+        {
+            Texture2D t = new Texture2D();
+            if (bytes != null && bytes.Length >= 24 && bytes[0] == 0x89 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G')
+            {
+                t.png = bytes;
+                t.width = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19];
+                t.height = bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23];
+            }
+            return t;
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            return png;
+        }
+    }
+
+    public class Shader : Object
+    {
+    }
+
+    public class Material : Object
+    {
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Texture mainTexture { get; set; }
+        public Shader shader { get; set; }
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    public static class Resources
+    {
+        // The registered prefab (Engine.RegisterPrefab) for path, or null.
+        public static Object Load(string path)
+        {
+            if (Engine.loaded.TryGetValue(path, out Object prefab))
+            {
+                return prefab;
+            }
+            if (!Engine.prefabs.TryGetValue(path, out Type[] types))
+            {
+                return null;
+            }
+            return Engine.loaded[path] = Engine.MakeAsset(LastPart(path), types);
+        }
+
+        // Art: a component type gets a carrier object, anything else a blank placeholder named after the path.
+        public static T Load<T>(string path) where T : Object
+        {
+            if (typeof(T) == typeof(GameObject))
+            {
+                return Load(path) as T;
+            }
+            string key = typeof(T).Name + ":" + path;
+            if (!Engine.loaded.TryGetValue(key, out Object asset))
+            {
+                if (typeof(Component).IsAssignableFrom(typeof(T)))
+                {
+                    asset = Engine.MakeAsset(LastPart(path), new[] { typeof(T) }).GetComponent(typeof(T));
+                }
+                else
+                {
+                    asset = (Object)Activator.CreateInstance(typeof(T), true);
+                    asset.name = LastPart(path);
+                }
+                Engine.loaded[key] = asset;
+            }
+            return (T)asset;
+        }
+
+        public static void UnloadUnusedAssets()
+        {
+        }
+
+        static string LastPart(string path)
+        {
+            return path.Substring(path.LastIndexOf('/') + 1);
+        }
+    }
+
+    public class AssetBundle : Object
+    {
+        Dictionary<string, JsonElement> assets;
+        readonly Dictionary<string, Object> loadedAssets = new Dictionary<string, Object>();
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
+        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
+        public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+        {
+            try
+            {
+                return new AssetBundle { assets = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(binary) };
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        public Object Load(string name, Type type)
+        {
+            string key = name + "|" + type.FullName;
+            if (loadedAssets.TryGetValue(key, out Object asset))
+            {
+                return asset;
+            }
+            if (!assets.TryGetValue(name, out JsonElement value))
+            {
+                return null;
+            }
+            if (type == typeof(GameObject))
+            {
+                IEnumerable<string> names = value.ValueKind == JsonValueKind.Array
+                    ? value.EnumerateArray().Select(e => e.GetString()) : new[] { value.GetString() };
+                asset = Engine.MakeAsset(name, names.Select(FindType));
+            }
+            else if (typeof(Component).IsAssignableFrom(type))
+            {
+                asset = Engine.MakeAsset(name, new[] { type }).GetComponent(type);
+            }
+            else if (typeof(Texture).IsAssignableFrom(type))
+            {
+                asset = new Texture2D { name = name };
+            }
+            else
+            {
+                asset = (Object)JsonSerializer.Deserialize(value.GetRawText(), type, options);
+                asset.name = name;
+            }
+            return loadedAssets[key] = asset;
+        }
+
+        // Destroys the bundle; with true also every asset loaded from it.
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (Object asset in loadedAssets.Values)
+                {
+                    Destroy(asset is Component c ? c.gameObject : asset);
+                }
+            }
+            destroyed = true;
+        }
+
+        static Type FindType(string typeName)
+        {
+            if (!types.TryGetValue(typeName, out Type found))
+            {
+                found = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+                    ?? throw new TypeLoadException("no component type " + typeName);
+                types[typeName] = found;
+            }
+            return found;
+        }
+    }
+}
