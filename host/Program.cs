@@ -26,6 +26,10 @@ public static class Program
             {
                 Engine.PersistentDataPath = args[i + 1];
             }
+            else if (args[i] == "--server")
+            {
+                NetworkManager.queryServerAddress = args[i + 1];
+            }
         }
         Scene.Build();
 
