@@ -147,9 +147,11 @@ public static class Program
 
     static void Tap(string spec, string[] args)
     {
-        string name;
-        Component target = Target(spec, out name);
-        foreach (MethodInfo m in Methods(target.GetType(), name))
+        string name = spec.Substring(spec.LastIndexOf('.') + 1);
+        // A model class takes a static call in place of a touch (e.g. "tap City.set_Level 4": the server's city level-up).
+        Type model = typeof(City).Assembly.GetType(spec.Substring(0, spec.LastIndexOf('.')));
+        Component target = model != null && !typeof(Component).IsAssignableFrom(model) ? null : Target(spec, out name);
+        foreach (MethodInfo m in Methods(target != null ? target.GetType() : model, name))
         {
             ParameterInfo[] ps = m.GetParameters();
             if (args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional))
@@ -198,6 +200,12 @@ public static class Program
             PropertyInfo p = f == null ? t.GetProperty(name, Any | BindingFlags.DeclaredOnly) : null;
             input = f != null ? f.GetValue(target) : p != null ? p.GetValue(target) : null;
         }
+        if (input is UILabel)
+        {
+            // A label that an input writes into, as ActivityUI's cd-key field.
+            ((UILabel)input).text = text;
+            return;
+        }
         if (!(input is UIInput))
         {
             throw new Exception("no UIInput " + name + " on " + target.GetType().Name);
@@ -226,6 +234,11 @@ public static class Program
                     Console.WriteLine("    " + label.text.Replace("\n", "\n    "));
                 }
             }
+        }
+        // Resource popups float over the pages.
+        foreach (ResourceChangeItem item in UISystem.Instance.resourceChangeItemList.Where(i => i.gameObject.activeInHierarchy))
+        {
+            Console.WriteLine("ResourceChangeItem " + item.icon.spriteName + " " + item.changeNumberLabel.text);
         }
     }
 

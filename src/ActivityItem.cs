@@ -167,7 +167,7 @@ public class ActivityItem : MonoBehaviour
         receivedMark.SetActive(state == ActivityState.Received);
         buttonSprite.gameObject.SetActive(state != ActivityState.Received);
         buttonSprite.spriteName = state == ActivityState.Finish ? "button_red" : "button_gray";
-        buttonLabel.text = LocalizationTool.GetText(state == ActivityState.Finish ? "gain" : "unfinished");
+        buttonLabel.text = LocalizationTool.GetText(state == ActivityState.Finish ? "gain" : state == ActivityState.Received ? "receive" : "unfinished");
     }
 
     public void RefreshProgress(int num)

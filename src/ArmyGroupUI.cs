@@ -16,6 +16,11 @@ public class ArmyGroupUI : BaseUI
         foreach (Soldier soldier in GameSystem.Soldiers.Values)
         {
             ArmyGroupItem item = NGUITools.AddChild(grid.gameObject, prefab).GetComponent<ArmyGroupItem>();
+            // The prefab's figures are drawn from the person-animation atlas.
+            foreach (UISprite figure in item.soldierImageSprites)
+            {
+                figure.atlas = UISystem.staticAtlasDict[StaticAtlasEnum.PersonAnimation];
+            }
             item.Reset(soldier, UsedType);
             armyGroupItems.Add(item);
         }

@@ -10,6 +10,7 @@ public class BattleUI : BaseUI
     public UIGrid defendGrid;
     public UILabel titleLabel;
     public UILabel resultLabel;
+    public BowAnimation bowAnimation;
     List<BattleArmyItem> attackItems = new List<BattleArmyItem>();
     List<BattleArmyItem> defendItems = new List<BattleArmyItem>();
     GameObject armyPrefab;
@@ -62,6 +63,7 @@ public class BattleUI : BaseUI
             }
             items[i].Soldier = GameSystem.Soldiers[(SoldierId)Convert.ToInt32(army["soldierid"])];
             items[i].Pos = i + 1;
+            items[i].Run = true;
             items[i].Reset();
             BattleFieldArmyInfo info = items[i].GetComponent<BattleFieldArmyInfo>();
             info.SoldierLabel = string.Format("{0} x{1}", items[i].Soldier.SimpleNameText, army["num"]);

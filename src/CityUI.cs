@@ -14,6 +14,13 @@ public class CityUI : BaseUI
         CheckGiftBagButton();
         growFundButton.SetActive(!Player.BoughtGrowFund);
         ShowMonthCardDot((Player.MonthCardDays > 0 && !Player.MonthCardRecv) || (Player.SuperMonthCardDays > 0 && !Player.SuperMonthCardRecv));
+        City.Event_LevelUp -= ShowCityLevelUp;
+        City.Event_LevelUp += ShowCityLevelUp;
+    }
+
+    static void ShowCityLevelUp(int level)
+    {
+        UISystem.Instance.cityLevelUpUI.ShowCityLevelUpContent(level, false);
     }
 
     public void ShowMonthCardDot(bool show)

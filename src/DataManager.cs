@@ -18,6 +18,7 @@ public static class DataManager
     {
         Datas = datas;
         Datas.Recharges.isDataUpdated = true;
+        IAPManager.GetInstance().RequestProducts();
     }
 
     public static TextData GetTextData(string key)

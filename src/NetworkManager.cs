@@ -29,7 +29,14 @@ public class NetworkManager : MonoBehaviour
     {
         { "job_progress", d => ActivityUI.instance.PushRefreshTaskProgress(d) },
         { "eatbread", d => ActivityUI.instance.PushRefreshChiBaoZi(d) },
-        { "pay_success", d => UISystem.Instance.giftBagUI.PaySuccessFinish(d) },
+        { "pay_success", d =>
+            {
+                // A paid month card comes with its new days; their events update the month-card page.
+                JsonObject detail = d["detail"] as JsonObject;
+                Player.MonthCardDays = Convert.ToInt32(detail["monthCardDays"]);
+                Player.SuperMonthCardDays = Convert.ToInt32(detail["superMonthCardDays"]);
+                UISystem.Instance.giftBagUI.PaySuccessFinish(d);
+            } },
     };
 
     static NetworkManager()
@@ -170,14 +177,7 @@ public class NetworkManager : MonoBehaviour
     #region pay
     public void PayStart(int price, int rechargeId, Action<JsonObject> callback)
     {
-        Game("pay_start", Body("price", price, "payid", rechargeId), data =>
-        {
-            // The store's product id leads back to the order when the store purchase fails.
-            string productId;
-            if (Convert.ToInt32(data["code"]) == CODE_OK && IAPManager.Recharge2IAPMap.TryGetValue(rechargeId.ToString(), out productId))
-                IAPManager.iapIdToOrderGoDict[productId] = data["orderGo"].ToString();
-            callback(data);
-        });
+        Game("pay_start", Body("price", price, "payid", rechargeId), callback);
     }
 
     public void PayCancel(string orderGo, Action<JsonObject> callback)

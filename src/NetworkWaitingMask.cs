@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 public class NetworkWaitingMask : MonoBehaviour
@@ -6,7 +5,7 @@ public class NetworkWaitingMask : MonoBehaviour
     public GameObject mask;
 
     private static NetworkWaitingMask instance;
-    private static readonly HashSet<string> heldKeys = new HashSet<string>();
+    private static bool showing;
 
     public static NetworkWaitingMask Instance
     {
@@ -16,22 +15,19 @@ public class NetworkWaitingMask : MonoBehaviour
     void Awake()
     {
         instance = this;
-        mask.SetActive(heldKeys.Count > 0);
+        mask.SetActive(showing);
     }
 
-    // Each caller holds the mask under its own key; it stays up while any key is held.
+    // The key only names the caller: the purchase callbacks hide the mask StartPurchase showed.
     public static void ShowMask(bool show, string key)
     {
-        if (show)
-            heldKeys.Add(key);
-        else
-            heldKeys.Remove(key);
+        showing = show;
         if (instance != null)
-            instance.mask.SetActive(heldKeys.Count > 0);
+            instance.mask.SetActive(show);
     }
 
     public bool IsShowing()
     {
-        return heldKeys.Count > 0;
+        return showing;
     }
 }

@@ -7,7 +7,7 @@ public class Player
 {
     public const int SHARE_WX_REWARD_YUANBAO = 20;
 
-    static readonly Player instance = new Player();
+    static Player instance = new Player();
     public static Player Instance
     {
         get { return instance; }
@@ -39,11 +39,22 @@ public class Player
 
     public static bool MonthCardRecv;
     public static bool SuperMonthCardRecv;
-    public static bool BoughtGrowFund;
+    static bool boughtGrowFund;
     public static bool CheckedInToday;
     public static int TodayMonthId;
     public static int LoginDays;
     public static Dictionary<int, bool> PayGiftIds = new Dictionary<int, bool>();
+
+    // Buying the fund makes the levels already reached claimable.
+    public static bool BoughtGrowFund
+    {
+        get { return boughtGrowFund; }
+        set
+        {
+            boughtGrowFund = value;
+            Activity.RefreshGrowFundStatus();
+        }
+    }
 
     public static long UID
     {
@@ -209,6 +220,8 @@ public class Player
 
     public static void InitFromLogin(JsonObject p, long now)
     {
+        // A login starts without listeners: the pages subscribe again in UISystem.Init.
+        instance = new Player();
         uid = Convert.ToInt64(p["uid"]);
         playerName = Convert.ToString(p["name"]);
         vip = Convert.ToInt32(p["vip"]);

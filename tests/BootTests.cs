@@ -27,4 +27,31 @@ public class BootTests
             Assert.True(UISystem.Instance.inputNameUI.IsVisible);
         }
     }
+
+    [Fact]
+    public void QueryIsRetriedWhileTheServerIsDown()
+    {
+        using (Game game = new Game(null, false))
+        {
+            game.Frames(100);
+            Assert.False(GameManager.Instance.ServerListReceived);
+            game.StartServer();
+            game.Boot();
+            Assert.True(UISystem.Instance.mainUI.IsVisible);
+        }
+    }
+
+    [Fact]
+    public void RefusedLoginShowsTheServersMessageAndStaysOutOfTheGame()
+    {
+        using (Game game = new Game(f => File.WriteAllText(f, File.ReadAllText(f).Replace("\"uid\": 10001,", "\"uid\": 10001, \"closed\": 1,"))))
+        {
+            game.RunUntil(() => InitialUI.Instance != null && GameManager.Instance.ServerListReceived && SceneManager.SceneMerged);
+            InitialUI.Instance.StartButtonOnClick();
+            game.RunUntil(() => UISystem.Instance.commonDlg.IsVisible);
+            Assert.Equal("this account is closed", UISystem.Instance.commonDlg.contentLabel.text);
+            Assert.False(UISystem.Instance.mainUI.IsVisible);
+            Assert.True(NetworkManager.Instance.neverEnterGame);
+        }
+    }
 }

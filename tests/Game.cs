@@ -17,7 +17,7 @@ public sealed class Game : IDisposable
     public int Port;
     public string StateFile;
 
-    public Game(Action<string> editState = null, bool startServer = true)
+    public Game(Action<string> editState = null, bool startServer = true, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
     {
         Port = FreePort();
         StateFile = Path.Combine(Path.GetTempPath(), "slg-state-" + Port + ".json");
@@ -29,7 +29,7 @@ public sealed class Game : IDisposable
             StartServer();
         }
         Engine.Reset();
-        Engine.Platform = RuntimePlatform.LinuxPlayer;
+        Engine.Platform = platform;
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "slg-data-" + Port);
         UISystem.staticAtlasDict.Clear();
         UISystem.staticAtlasToPathDict.Clear();
@@ -38,6 +38,8 @@ public sealed class Game : IDisposable
         UISystem.isFontLoaded = false;
         UISystem.loadedFont = 0;
         ((System.Collections.IList)typeof(UISystem).GetField("PAGE_STACK", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        // A bundle load cut off by the last game's end would stay pending for good.
+        ((System.Collections.IDictionary)typeof(ArtResManager).GetField("pendingLoads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         Activity.DataDirty.Clear();
         NetworkManager.queryServerAddress = "http://127.0.0.1:" + Port;
         Scene.Build();

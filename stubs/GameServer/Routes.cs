@@ -54,6 +54,7 @@ public partial class GameServer
             { "pay_cancel", PayCancel },
             { "pay_appstore_done", PayAppstoreDone },
             { "test/pay", TestPay },
+            { "test/eat_bread_hours", r => { state["eatBreadHours"] = r["hours"].DeepClone(); return Ok(); } },
         };
     }
 
@@ -160,6 +161,8 @@ public partial class GameServer
 
     JsonObject Login(JsonObject r)
     {
+        if (Player["closed"] != null)
+            return No("this account is closed");
         Player["onlineSeconds"] = OnlineSeconds();
         loginAt = Now();
         Activity["eatBaoZi"] = EatBreadState();
@@ -378,6 +381,8 @@ public partial class GameServer
         int price = Int(state["growFundPrice"]), yuanbao = Int(Player["yuanbao"]);
         if (Int(Player["boughtGrowFund"]) == 1)
             return No("grow fund already bought");
+        if (Int(Player["vip"]) < Int(state["growFundVip"]))
+            return No("vip level too low");
         if (yuanbao < price)
             return No("not enough yuanbao");
         Player["yuanbao"] = yuanbao - price;
@@ -489,7 +494,8 @@ public partial class GameServer
         }
         else
             Player["yuanbao"] = Int(Player["yuanbao"]) + Int(order["price"]) * Int(state["yuanbaoPerPrice"]);
-        QueuePush("pay_success", new JsonObject { ["detail"] = new JsonObject { ["payid"] = payId, ["orderGo"] = (string)order["orderGo"] } });
+        QueuePush("pay_success", new JsonObject { ["detail"] = new JsonObject { ["payid"] = payId, ["orderGo"] = (string)order["orderGo"],
+            ["monthCardDays"] = Int(Player["monthCardDays"]), ["superMonthCardDays"] = Int(Player["superMonthCardDays"]) } });
         return Ok();
     }
     #endregion

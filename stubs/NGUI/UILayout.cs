@@ -88,9 +88,14 @@ public class UIScrollView : MonoBehaviour
 {
     Vector3 home;
 
+    // NGUI's UIScrollView requires a UIPanel on its object.
     void Awake()
     {
         home = transform.localPosition;
+        if (GetComponent<UIPanel>() == null)
+        {
+            gameObject.AddComponent<UIPanel>();
+        }
     }
 
     public void ResetPosition()
