@@ -45,6 +45,13 @@ public static class Scene
         UnityEngine.Object.Destroy(UISystem.Instance.initialUI.gameObject);
         UISystem.Instance.initialUI = null;
 
+        // A dialog's button labels sit on their buttons.
+        foreach (AutoDialog d in Engine.FindAll<AutoDialog>())
+        {
+            Nest(d.yesButton, d.yesButtonLabel);
+            Nest(d.noButton, d.noButtonLabel);
+        }
+
         // GiftBagUI's gift-bag and month-card pages hold their own labels and buttons.
         GiftBagUI g = UISystem.Instance.giftBagUI;
         Nest(g.buyObj, g.buyLabel);
