@@ -41,6 +41,7 @@ public sealed class Game : IDisposable
         // A bundle load cut off by the last game's end would stay pending for good.
         ((System.Collections.IDictionary)typeof(ArtResManager).GetField("pendingLoads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         Activity.DataDirty.Clear();
+        SceneManager.SceneMerged = false;
         NetworkManager.queryServerAddress = "http://127.0.0.1:" + Port;
         Scene.Build();
     }
