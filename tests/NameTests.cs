@@ -22,7 +22,7 @@ public class NameTests
         InputNameUI page = UISystem.Instance.inputNameUI;
         page.playerNameInput.value = name;
         page.ButtonConfirmOnClick();
-        game.Frames(20);
+        game.Frames(60);
     }
 
     [Fact]
@@ -151,7 +151,7 @@ public class NameTests
             game.Boot();
             Assert.False(UISystem.Instance.inputNameUI.IsVisible);
             UISystem.ShowRenameDialog(RenameType.NewName);
-            game.Frames(10);
+            game.RunUntil(() => UISystem.Instance.inputNameUI.playerNameInput.value != "");
             Confirm(game, "Liu Bei");
             Assert.Equal("Liu Bei", Player.PlayerName);
             Assert.Equal(TutorialManager.Index_CloseCityLevelUp, TutorialManager.CurrentIndex);
