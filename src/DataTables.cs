@@ -89,12 +89,17 @@ namespace SLGSanGuo.DataClass
         public int HeroMaxCount;
     }
 
-    public class ResourceData
+    // The row fields that resources, workers and props share.
+    public class NamedData
     {
         public int ID;
         public string Name;
         public string Desc;
         public string Image;
+    }
+
+    public class ResourceData : NamedData
+    {
         public List<Pair<int, int>> ConsumeResourceList;
     }
 
@@ -119,20 +124,12 @@ namespace SLGSanGuo.DataClass
         public int UnlockLevel;
     }
 
-    public class WorkerData
+    public class WorkerData : NamedData
     {
-        public int ID;
-        public string Name;
-        public string Desc;
-        public string Image;
     }
 
-    public class PropData
+    public class PropData : NamedData
     {
-        public int ID;
-        public string Name;
-        public string Desc;
-        public string Image;
     }
 
     public class VipData

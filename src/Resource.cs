@@ -1,17 +1,41 @@
 using System;
 using SLGSanGuo.DataClass;
 
+// What resources, workers and props show of their table row.
+public class NamedItem
+{
+    protected readonly NamedData data;
+
+    public NamedItem(NamedData data)
+    {
+        this.data = data;
+    }
+
+    public string NameText
+    {
+        get { return LocalizationTool.GetText(data.Name); }
+    }
+
+    public string DescriptionText
+    {
+        get { return LocalizationTool.GetText(data.Desc); }
+    }
+
+    public string SpriteNameText
+    {
+        get { return data.Image; }
+    }
+}
+
 // A resource the player holds (raw goods and the equipment made from them).
-public class Resource
+public class Resource : NamedItem
 {
     public event Action<Resource> Event_CountChanged;
 
-    readonly ResourceData data;
     int count;
 
-    public Resource(ResourceData data)
+    public Resource(ResourceData data) : base(data)
     {
-        this.data = data;
     }
 
     public ResourceId Id
@@ -21,7 +45,7 @@ public class Resource
 
     public ResourceData ResourceData
     {
-        get { return data; }
+        get { return (ResourceData)data; }
     }
 
     public int ResourceCount
@@ -36,68 +60,24 @@ public class Resource
             }
         }
     }
-
-    public string NameText
-    {
-        get { return LocalizationTool.GetText(data.Name); }
-    }
-
-    public string DescriptionText
-    {
-        get { return LocalizationTool.GetText(data.Desc); }
-    }
-
-    public string SpriteNameText
-    {
-        get { return data.Image; }
-    }
 }
 
 // A kind of worker (civilians are the ones soldiers are recruited from).
-public class Worker
+public class Worker : NamedItem
 {
     public int PopulationCount;
-    readonly WorkerData data;
 
-    public Worker(WorkerData data)
+    public Worker(WorkerData data) : base(data)
     {
-        this.data = data;
-    }
-
-    public string NameText
-    {
-        get { return LocalizationTool.GetText(data.Name); }
-    }
-
-    public string DescriptionText
-    {
-        get { return LocalizationTool.GetText(data.Desc); }
-    }
-
-    public string SpriteNameText
-    {
-        get { return data.Image; }
     }
 }
 
 // A prop (item) the player holds, such as rename cards.
-public class Prop
+public class Prop : NamedItem
 {
     public int PropCount;
-    readonly PropData data;
 
-    public Prop(PropData data)
+    public Prop(PropData data) : base(data)
     {
-        this.data = data;
-    }
-
-    public string NameText
-    {
-        get { return LocalizationTool.GetText(data.Name); }
-    }
-
-    public string SpriteNameText
-    {
-        get { return data.Image; }
     }
 }
