@@ -218,27 +218,36 @@ public static class Program
     // unless a nested page owns them.
     static void Show()
     {
+        // The launch page until the login page replaces it.
+        GameObject launchPage = GameManager.Instance.gameLaunchUI.pageObject;
+        if (launchPage.activeInHierarchy)
+        {
+            ShowPage("GameLaunchUI", launchPage.GetComponentsInChildren<UILabel>(false));
+        }
         foreach (BaseUI page in Engine.FindAll<BaseUI>())
         {
-            if (!page.IsVisible)
+            if (page.IsVisible)
             {
-                continue;
-            }
-            Console.WriteLine(page.GetType().Name);
-            IEnumerable<UILabel> labels = page.pageGameObject.GetComponentsInChildren<UILabel>(false)
-                .Concat(page.GetComponentsInChildren<UILabel>(false).Where(l => Owner(l.transform) == page));
-            foreach (UILabel label in labels.Distinct())
-            {
-                if (!string.IsNullOrEmpty(label.text))
-                {
-                    Console.WriteLine("    " + label.text.Replace("\n", "\n    "));
-                }
+                ShowPage(page.GetType().Name, page.pageGameObject.GetComponentsInChildren<UILabel>(false)
+                    .Concat(page.GetComponentsInChildren<UILabel>(false).Where(l => Owner(l.transform) == page)));
             }
         }
         // Resource popups float over the pages.
         foreach (ResourceChangeItem item in UISystem.Instance.resourceChangeItemList.Where(i => i.gameObject.activeInHierarchy))
         {
             Console.WriteLine("ResourceChangeItem " + item.icon.spriteName + " " + item.changeNumberLabel.text);
+        }
+    }
+
+    static void ShowPage(string name, IEnumerable<UILabel> labels)
+    {
+        Console.WriteLine(name);
+        foreach (UILabel label in labels.Distinct())
+        {
+            if (!string.IsNullOrEmpty(label.text))
+            {
+                Console.WriteLine("    " + label.text.Replace("\n", "\n    "));
+            }
         }
     }
 

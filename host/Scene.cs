@@ -37,9 +37,14 @@ public static class Scene
         AddRoot(typeof(UISystem));
         BuildMailUI(UISystem.Instance.mailUI);
         BuildActivityUI(UISystem.Instance.activityUI);
+        // The resource popup waits hidden for its first change.
+        UISystem.Instance.resourceChangeItemList[0].gameObject.SetActive(false);
         // The battle page's bow sits on the page.
         UISystem.Instance.battleUI.bowAnimation.transform.parent = UISystem.Instance.battleUI.pageGameObject.transform;
         AddRoot(typeof(GameManager));
+        // The launch page's health notice, as its prefab carries it: the text data is not loaded yet when it shows.
+        GameObject launchPage = GameManager.Instance.gameLaunchUI.pageObject;
+        Nest(launchPage, Label("HealthyTitleLabel", "Health notice"), Label("HealthyNoteLabel", "Play in moderation: too much gaming harms your health."));
 
         // The login page lives in its own level (InitialUIScene), so UISystem's scene has none.
         UnityEngine.Object.Destroy(UISystem.Instance.initialUI.gameObject);
@@ -103,6 +108,13 @@ public static class Scene
         a.boxClosed.AddComponent<UIShake>();
         a.boxOpen.SetActive(false);
         a.apChangeItem.gameObject.SetActive(false);
+    }
+
+    static UILabel Label(string name, string text)
+    {
+        UILabel label = new GameObject(name).AddComponent<UILabel>();
+        label.text = text;
+        return label;
     }
 
     static void AddRoot(Type script)

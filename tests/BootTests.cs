@@ -19,6 +19,22 @@ public class BootTests
     }
 
     [Fact]
+    public void LaunchPageHidesTheHealthNoticeOnEnglishChannelsOnly()
+    {
+        string shipped = NetworkManager.channel;
+        foreach (string channel in new[] { shipped, "cn-android" })
+        {
+            NetworkManager.channel = channel;
+            using (Game game = new Game(null, false))
+            {
+                game.Frames(1);
+                Assert.Equal(channel.Contains("english") ? 0 : 2, GameManager.Instance.gameLaunchUI.pageObject.GetComponentsInChildren<UILabel>(false).Length);
+            }
+        }
+        NetworkManager.channel = shipped;
+    }
+
+    [Fact]
     public void NamelessPlayerGetsTheNamePage()
     {
         using (Game game = new Game())
