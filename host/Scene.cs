@@ -39,6 +39,9 @@ public static class Scene
         BuildActivityUI(UISystem.Instance.activityUI);
         // The resource popup waits hidden for its first change.
         UISystem.Instance.resourceChangeItemList[0].gameObject.SetActive(false);
+        // The mail button's unread mark, hidden until the mailbox finds unread mail.
+        Nest(UISystem.Instance.cityUI.mailDot, Label("MailDotLabel", "New mail"));
+        UISystem.Instance.cityUI.mailDot.SetActive(false);
         // The battle page's bow sits on the page.
         UISystem.Instance.battleUI.bowAnimation.transform.parent = UISystem.Instance.battleUI.pageGameObject.transform;
         AddRoot(typeof(GameManager));

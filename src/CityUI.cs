@@ -8,6 +8,7 @@ public class CityUI : BaseUI
     public GameObject giftBagButton;
     public GameObject growFundButton;
     public GameObject monthCardDot;
+    public GameObject mailDot;
 
     public override void Init()
     {
@@ -16,6 +17,13 @@ public class CityUI : BaseUI
         ShowMonthCardDot((Player.MonthCardDays > 0 && !Player.MonthCardRecv) || (Player.SuperMonthCardDays > 0 && !Player.SuperMonthCardRecv));
         City.Event_LevelUp -= ShowCityLevelUp;
         City.Event_LevelUp += ShowCityLevelUp;
+        UISystem.Instance.mailUI.Event_HasUnreadMail -= ShowMailDot;
+        UISystem.Instance.mailUI.Event_HasUnreadMail += ShowMailDot;
+    }
+
+    void ShowMailDot(bool show)
+    {
+        mailDot.SetActive(show);
     }
 
     static void ShowCityLevelUp(int level)

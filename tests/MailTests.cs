@@ -67,18 +67,17 @@ public class MailTests
     [Fact]
     public void TabsShowTheirTypeUnreadFirstThenNewerAndCountTheUnread()
     {
-        bool unread = false;
         using (Game game = new Game(f => Edit(f, null)))
         {
             game.Boot();
             MailUI ui = UISystem.Instance.mailUI;
-            ui.Event_HasUnreadMail = b => unread = b;
-            ui.SetPageVisible(true);
+            Assert.False(UISystem.Instance.cityUI.mailDot.activeSelf);
+            UISystem.Instance.cityUI.ButtonMailOnClick();
             game.RunUntil(() => !ui.DataDirty);
             // mid 7 is claimed system mail with attachments: left out.
             Assert.Equal(new[] { 6, 5, 3, 1, 4, 2 }, Mids(ui));
             Assert.Equal(4, ui.UnreadCount);
-            Assert.True(unread);
+            Assert.True(UISystem.Instance.cityUI.mailDot.activeSelf);
             ui.TabSystemOnClick();
             Assert.Equal(new[] { 1, 2 }, Mids(ui));
             ui.TabBattleInfoOnClick();
@@ -92,11 +91,9 @@ public class MailTests
     [Fact]
     public void ClaimPaysTheRewardAndReadMailLeavesTheList()
     {
-        bool unread = true;
         using (Game game = Start(Welcome + "," + Mail(5, 3, 1, "0") + "," + Mail(2, 1, 2, "0")))
         {
             MailUI ui = UISystem.Instance.mailUI;
-            ui.Event_HasUnreadMail = b => unread = b;
             Assert.Equal(2, ui.UnreadCount);
             int food = GameSystem.Resources[ResourceId.Food].ResourceCount, yuanbao = Player.YuanBao, props = GameSystem.Props[PropId.SpeedUpProp].PropCount;
             Item(ui, 1).OnClick();
@@ -117,7 +114,7 @@ public class MailTests
             game.RunUntil(() => festival.read && ui.mailListPage.activeSelf);
             Assert.Equal(new[] { 2 }, Mids(ui));
             Assert.Equal(0, ui.UnreadCount);
-            Assert.False(unread);
+            Assert.False(UISystem.Instance.cityUI.mailDot.activeSelf);
             ui.TabAnnounceOnClick();
             Assert.True(ui.noMailContent.activeSelf);
         }
