@@ -253,6 +253,13 @@ public class NetworkManager : MonoBehaviour
     }
     #endregion
 
+    #region army
+    public static void AutoAddSoldier(SoldierId soldierId, int count, Action<JsonObject> callback)
+    {
+        Game("auto_add_soldier", Body("soldierid", (int)soldierId, "count", count), callback);
+    }
+    #endregion
+
     #region mail and name
     public static void RequestMailList(Action<JsonObject> callback)
     {

@@ -145,6 +145,38 @@ public class ArmyTests
     }
 
     [Fact]
+    public void AutoAddConfirmAddsTheSoldiersWithBowsMadeFromWood()
+    {
+        using Game game = Army();
+        ArmyGroupItem archer = Item(UI.armyGroupUI, SoldierId.Archer);
+        archer.ButtonEnterArmyInfoOnClick();
+        UI.armyInfoUI.ButtonAutoAddSoldierOnClick();
+        UI.armyInfoUI.ButtonAutoAddSoldierConfirmOnClick();
+        game.RunUntil(() => !UI.armyInfoUI.autoAddSoldierDialog.IsVisible);
+        // 15 added: 5 bows owned and 10 made from 20 wood, 15 civilians.
+        Assert.Equal("35/300 35/300", Texts(UI.armyInfoUI.soldierCountLabel, archer.soldierNumberLabel));
+        Assert.Equal(new[] { 0, 0, 35 }, new[] { GameSystem.Resources[ResourceId.Bow].ResourceCount,
+            GameSystem.Resources[ResourceId.Wood].ResourceCount, GameSystem.Workers[WorkerId.Civilian].PopulationCount });
+    }
+
+    [Fact]
+    public void AutoAddConfirmBeyondTheServerStockIsRefusedAndChangesNothing()
+    {
+        using Game game = Army();
+        Item(UI.armyGroupUI, SoldierId.Archer).ButtonEnterArmyInfoOnClick();
+        // 10 wood the server has not got: the dialog counts 20 where the stock covers 15.
+        GameSystem.Resources[ResourceId.Wood].ResourceCount += 10;
+        UI.armyInfoUI.ButtonAutoAddSoldierOnClick();
+        UI.armyInfoUI.ButtonAutoAddSoldierConfirmOnClick();
+        game.RunUntil(() => UI.commonDlg.contentLabel.text == "not enough resources to make the equipment");
+        Assert.True(UI.armyInfoUI.autoAddSoldierDialog.IsVisible && UI.armyInfoUI.soldierCountLabel.text == "20/300");
+        GameSystem.Resources[ResourceId.Wood].ResourceCount -= 10;
+        game.Frames(1);
+        UI.armyInfoUI.ButtonAutoAddSoldierConfirmOnClick();
+        game.RunUntil(() => UI.armyInfoUI.soldierCountLabel.text == "35/300");
+    }
+
+    [Fact]
     public void PvpReplayGivesEachArmyOfTheReplyAnItem()
     {
         using Game game = Army();

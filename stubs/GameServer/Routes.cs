@@ -44,6 +44,7 @@ public partial class GameServer
             { "month_check_in", MonthCheckIn },
             { "online_reward", OnlineReward },
             { "cdkey_exchange", CDKeyExchange },
+            { "auto_add_soldier", AutoAddSoldier },
             { "eat_bread", EatBread },
             { "buy_grow_fund", BuyGrowFund },
             { "month_card_group_purchase", r => new JsonObject { ["code"] = CodeOk, ["cnt"] = Int(Activity["purchaseMonthCardCount"]) } },
@@ -171,6 +172,48 @@ public partial class GameServer
         foreach (string key in new[] { "player", "buildings", "heros", "soldiers", "resources", "workers", "props", "activity", "jobs" })
             reply[key] = state[key].DeepClone();
         return reply;
+    }
+    #endregion
+
+    #region army
+    // Each added soldier takes 1 civilian and 1 of each equipment of its ResourceList; equipment short
+    // of the count is made from its ConsumeResourceList (d2 of resource d1 a unit).
+    JsonObject AutoAddSoldier(JsonObject r)
+    {
+        int id = Int(r["soldierid"]), count = Int(r["count"]);
+        JsonNode soldier = Find(state["soldiers"], "id", id);
+        if (soldier == null)
+            return No("no such soldier");
+        if (count < 1)
+            return No("no soldier to add");
+        if (count > Int(Row("CityLevels", Int(Player["cityLevel"]))["SoldierLimit"]) - Int(soldier["count"]))
+            return No("not enough room for the soldiers");
+        Dictionary<int, int> spent = new Dictionary<int, int>();
+        Action<int, int> spend = (res, num) => spent[res] = (spent.ContainsKey(res) ? spent[res] : 0) + num;
+        foreach (JsonNode equipment in Row("Soldiers", id)["ResourceList"].AsArray())
+        {
+            int made = Math.Max(0, count - Int(Find(state["resources"], "id", Int(equipment))?["count"]));
+            JsonArray consume = Row("Resources", Int(equipment))["ConsumeResourceList"].AsArray();
+            if (made > 0 && consume.Count == 0)
+                return No("not enough equipment");
+            spend(Int(equipment), count - made);
+            foreach (JsonNode need in consume)
+                spend(Int(need["d1"]), made * Int(need["d2"]));
+        }
+        if (spent.Any(p => Int(Find(state["resources"], "id", p.Key)?["count"]) < p.Value))
+            return No("not enough resources to make the equipment");
+        if (Int(Find(state["workers"], "id", 1)["count"]) < count)
+            return No("not enough civilians");
+        JsonArray resources = new JsonArray();
+        foreach (KeyValuePair<int, int> p in spent.Where(p => p.Value > 0))
+        {
+            Add("resources", p.Key, -p.Value);
+            resources.Add(Find(state["resources"], "id", p.Key).DeepClone());
+        }
+        Add("workers", 1, -count);
+        soldier["count"] = Int(soldier["count"]) + count;
+        return new JsonObject { ["code"] = CodeOk, ["soldierid"] = id, ["count"] = Int(soldier["count"]), ["resources"] = resources,
+            ["workers"] = new JsonArray(Find(state["workers"], "id", 1).DeepClone()) };
     }
     #endregion
 
