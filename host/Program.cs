@@ -240,6 +240,18 @@ public static class Program
         {
             Console.WriteLine("ResourceChangeItem " + item.icon.spriteName + " " + item.changeNumberLabel.text);
         }
+        // A building's hammer and level-up burst are art, not labels: the building page names them.
+        if (UISystem.Instance.buildingUI.IsVisible)
+        {
+            foreach (BuildingItem item in Engine.FindAll<BuildingItem>())
+            {
+                string art = (item.hammerRot.activeInHierarchy ? " hammer" : "") + (item.buildingLevelUpVFX.glow.gameObject.activeInHierarchy ? " level-up effect" : "");
+                if (art.Length > 0)
+                {
+                    Console.WriteLine("BuildingItem " + item.titleLabel.text + ":" + art);
+                }
+            }
+        }
     }
 
     static BaseUI Owner(Transform t)

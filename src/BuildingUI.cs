@@ -21,6 +21,19 @@ public class BuildingUI : BaseUI
         scrollView.ResetPosition();
     }
 
+    // A build or upgrade whose time is up raises its building one level; the building's item shows the rise.
+    void Update()
+    {
+        foreach (BuildingItem item in buildingItems)
+        {
+            if (item.Building.BuildState != BuildState.Normal && item.Building.BuildingRemainingTime <= 0f)
+            {
+                item.Building.Level++;
+                item.LevelUpAnimation();
+            }
+        }
+    }
+
     // Scrolls the list so that the building's item is at the top.
     public void CenterOnBuildingItem(Building building)
     {

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using SimpleJson;
 using UnityEngine;
 using Xunit;
 using static BuildingId;
@@ -14,12 +15,14 @@ public class CityTests
     static readonly string Buildings = string.Join(", ", B(1, 2, 0, "1"), B(2, 1, 0, "1"), B(3, 1, 0, "4"), B(4, 1, 0, "2"), B(5, 1, 0, "4"), B(6, 1, 0, "4"), B(7, 1, 2, "3"), B(9, 1, 0, ""));
     const string Heros = "{\"id\": 1, \"level\": 2}, {\"id\": 2, \"level\": 2}, {\"id\": 3, \"level\": 1}, {\"id\": 4, \"level\": 1}";
 
-    // Named player at a tutorial step, vip 2 (+1 sub-city, +2 people); ownState: the buildings and heroes above.
-    static Game NewGame(int tutorialIndex, bool ownState = false)
+    // Named player at a tutorial step, vip 2 (+1 sub-city, +2 people); ownState: the buildings and heroes above;
+    // remain: seconds left of the Army Train House's upgrade.
+    static Game NewGame(int tutorialIndex, bool ownState = false, int remain = 120)
     {
         return new Game(f =>
         {
-            string s = File.ReadAllText(f).Replace("\"name\": \"\", \"tutorialIndex\": 1, \"vip\": 1", "\"name\": \"Liu Bei\", \"tutorialIndex\": " + tutorialIndex + ", \"vip\": 2");
+            string s = File.ReadAllText(f).Replace("\"name\": \"\", \"tutorialIndex\": 1, \"vip\": 1", "\"name\": \"Liu Bei\", \"tutorialIndex\": " + tutorialIndex + ", \"vip\": 2")
+                .Replace("\"remain\": 120", "\"remain\": " + remain);
             if (ownState)
             {
                 int a = s.IndexOf("\"buildings\""), b = s.IndexOf("\"soldiers\"");
@@ -209,6 +212,32 @@ public class CityTests
             GameSystem.Buildings[ArmyAcademy].Level = 2;
             Click(ArmyAcademy);
             Assert.True(UISystem.Instance.armyAcademyUI.IsVisible);
+        }
+    }
+
+    [Fact]
+    public void AnUpgradeEndsOnTimeWithTheLevelUpAndTheNextLoginKeepsTheLevel()
+    {
+        using (Game game = NewGame(7, remain: 2))
+        {
+            game.Boot();
+            UISystem.Instance.mainUI.ButtonBuildingOnClick();
+            BuildingItem item = Item(ArmyTrainHouse);
+            Assert.Equal("Army Train House Lv.1", item.titleLabel.text);
+            Assert.True(item.hammerRot.activeSelf);
+            game.RunUntil(() => !item.hammerRot.activeSelf, 5000);
+            Assert.Equal("Army Train House Lv.2", item.titleLabel.text);
+            Assert.True(item.buildingLevelUpVFX.glow.gameObject.activeSelf);
+            Assert.Equal("", Click(ArmyTrainHouse));
+            Assert.True(UISystem.Instance.armyTrainingUI.IsVisible);
+
+            JsonObject reply = null;
+            NetworkManager.Instance.Login(r => reply = r);
+            game.RunUntil(() => reply != null);
+            JsonObject b = ((JsonArray)reply["buildings"]).Cast<JsonObject>().First(o => (long)o["id"] == 7);
+            Assert.Equal(2L, b["level"]);
+            Assert.Equal(0L, b["state"]);
+            Assert.False(b.ContainsKey("remain"));
         }
     }
 }

@@ -10,6 +10,7 @@ public partial class GameServer
     static readonly string[] ActivityTables = { null, "LoginRewards", null, null, null, "CityLevelUpRewards", "GrowFunds", "HeroLevelRewards", null, "YBRewards", "MonthCardGroupPurchases" };
     const int OnlineRewardActivity = 8;
     long loginAt;
+    readonly Dictionary<int, long> buildEnds = new Dictionary<int, long>();
     int lastEatOpen = -1;
     readonly Random random = new Random();
 
@@ -167,10 +168,31 @@ public partial class GameServer
         loginAt = Now();
         Activity["eatBaoZi"] = EatBreadState();
         lastEatOpen = EatBreadState() == 0 ? 0 : 1;
+        EndBuilds();
         JsonObject reply = new JsonObject { ["code"] = CodeOk, ["now"] = loginAt };
         foreach (string key in new[] { "player", "buildings", "heros", "soldiers", "resources", "workers", "props", "activity", "jobs" })
             reply[key] = state[key].DeepClone();
         return reply;
+    }
+
+    // A build ends at the login that first reported it plus its "remain"; a login after that gets the next level.
+    void EndBuilds()
+    {
+        foreach (JsonNode b in state["buildings"].AsArray())
+        {
+            if (Int(b["state"]) == 0)
+                continue;
+            int id = Int(b["id"]);
+            if (!buildEnds.ContainsKey(id))
+                buildEnds[id] = loginAt + Int(b["remain"]);
+            b["remain"] = buildEnds[id] - loginAt;
+            if (buildEnds[id] > loginAt)
+                continue;
+            b["level"] = Int(b["level"]) + 1;
+            b["state"] = 0;
+            b.AsObject().Remove("remain");
+            buildEnds.Remove(id);
+        }
     }
     #endregion
 
