@@ -159,7 +159,11 @@ public static class Program
                 continue;
             }
             object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-            m.Invoke(m.IsStatic ? null : target, values);
+            object result = m.Invoke(m.IsStatic ? null : target, values);
+            if (m.ReturnType != typeof(void))
+            {
+                Console.WriteLine(result);
+            }
             return;
         }
         throw new Exception("no method " + name + " taking " + args.Length + " arguments on " + target.GetType().Name);

@@ -247,6 +247,11 @@ public class NetworkManager : MonoBehaviour
         Game("cdkey_exchange", Body("key", key), callback);
     }
 
+    public static void ShareWXReward(Action<JsonObject> callback)
+    {
+        Game("share_wx_reward", Body(), callback);
+    }
+
     public static void EatBaoZi(Action<JsonObject> callback)
     {
         Game("eat_bread", Body(), callback);

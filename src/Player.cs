@@ -5,8 +5,6 @@ using SimpleJson;
 // The signed-in player: static values from the login reply; Instance carries the change events.
 public class Player
 {
-    public const int SHARE_WX_REWARD_YUANBAO = 20;
-
     static Player instance = new Player();
     public static Player Instance
     {
@@ -212,10 +210,21 @@ public class Player
         return data != null && data.Gifts != 0;
     }
 
+    // The server adds the share reward; its reply sets the balance.
     public static void GainShareWXReward()
     {
-        YuanBao += SHARE_WX_REWARD_YUANBAO;
-        UISystem.ShowDialog(string.Format(LocalizationTool.GetText("share_wx_reward"), SHARE_WX_REWARD_YUANBAO));
+        NetworkManager.ShareWXReward(GainShareWXRewardFinish);
+    }
+
+    static void GainShareWXRewardFinish(JsonObject data)
+    {
+        if (NetworkManager.CODE_OK != Convert.ToInt32(data["code"]))
+        {
+            UISystem.ShowDialog(data["msg"].ToString());
+            return;
+        }
+        YuanBao = Convert.ToInt32(data["yuanbao"]);
+        UISystem.ShowDialog(string.Format(LocalizationTool.GetText("share_wx_reward"), data["reward"]));
     }
 
     public static void InitFromLogin(JsonObject p, long now)

@@ -28,7 +28,7 @@ public class PhoneTests : IDisposable
         return f => File.WriteAllText(f, File.ReadAllText(f).Replace("\"name\": \"\", \"tutorialIndex\": 1", Named).Replace("\"buildings\": [", "\"buildings\": [" + buildings));
     }
 
-    static JsonObject State(Game game)
+    internal static JsonObject State(Game game)
     {
         return (JsonObject)typeof(GameServer).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Server);
     }

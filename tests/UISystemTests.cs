@@ -212,7 +212,7 @@ public class UISystemTests
         UI.ShareWXSuccess();
         game.Frames(3, 0.11f);
         Assert.Equal(yuanBao, Player.YuanBao);
-        game.Frames(1, 0.11f);
-        Assert.Equal(yuanBao + 20, Player.YuanBao);
+        game.RunUntil(() => Player.YuanBao == yuanBao + 20);
+        Assert.Equal(yuanBao + 20, (int)PhoneTests.State(game)["player"]["yuanbao"]);
     }
 }

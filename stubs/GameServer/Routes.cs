@@ -9,6 +9,7 @@ public partial class GameServer
     // Reward table of each ActivityId claimed through activity_reward (index = ActivityId).
     static readonly string[] ActivityTables = { null, "LoginRewards", null, null, null, "CityLevelUpRewards", "GrowFunds", "HeroLevelRewards", null, "YBRewards", "MonthCardGroupPurchases" };
     const int OnlineRewardActivity = 8;
+    const int ShareWXReward = 20;
     long loginAt;
     readonly Dictionary<int, long> buildEnds = new Dictionary<int, long>();
     int lastEatOpen = -1;
@@ -47,6 +48,7 @@ public partial class GameServer
             { "cdkey_exchange", CDKeyExchange },
             { "auto_add_soldier", AutoAddSoldier },
             { "eat_bread", EatBread },
+            { "share_wx_reward", r => { Player["yuanbao"] = Int(Player["yuanbao"]) + ShareWXReward; return new JsonObject { ["code"] = CodeOk, ["reward"] = ShareWXReward, ["yuanbao"] = Int(Player["yuanbao"]) }; } },
             { "buy_grow_fund", BuyGrowFund },
             { "month_card_group_purchase", r => new JsonObject { ["code"] = CodeOk, ["cnt"] = Int(Activity["purchaseMonthCardCount"]) } },
             { "month_card_recv", MonthCardRecv },
