@@ -86,14 +86,9 @@ public class Building
         get { return buildState == BuildState.Normal ? 0f : (float)Math.Max(0, (buildEnd - DateTime.Now).TotalSeconds); }
     }
 
-    // Starts building (level 0) or upgrading, ending after the next level's UpgradeTime or the given seconds.
-    public void StartBuild(float remainingSeconds = -1f)
+    // Starts building (level 0) or upgrading, ending after the given seconds.
+    public void StartBuild(float remainingSeconds)
     {
-        if (remainingSeconds < 0f)
-        {
-            BuildingLevelData next = DataManager.GetBuildingLevelData(data.ID, level + 1);
-            remainingSeconds = next == null ? 0f : next.UpgradeTime;
-        }
         buildState = level == 0 ? BuildState.Building : BuildState.Upgrade;
         buildEnd = DateTime.Now.AddSeconds(remainingSeconds);
         if (Event_BuildStart != null)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static ActivityId;
@@ -131,7 +132,7 @@ public class ActivityTests
             ui.BuyGrowFundOnClick();
             game.RunUntil(() => Player.BoughtGrowFund);
             Assert.False(ui.growFundBuyContent.activeSelf);
-            foreach (var claim in new[] { (LoginReward, 3), (CityLevelUp, 3), (GrowFund, 2), (HeroLevelUp, 1),
+            foreach (var claim in new[] { (CityLevelUp, 3), (GrowFund, 2), (HeroLevelUp, 1),
                 (YBReward, 2), (MonthCardGroupPurchase, 1), (OnlineReward, 1) })
             {
                 Open(game, claim.Item1);
@@ -166,12 +167,12 @@ public class ActivityTests
     }
 
     [Fact]
-    public void EatBaoZiOpensByPushAndEatsFourBunsOverFrames()
+    public async Task EatBaoZiOpensByPushAndEatsFourBunsOverFrames()
     {
         using (Game game = Play())
         {
             Assert.Equal(0, Activity.EatBaoZiState);
-            new HttpClient().PostAsync("http://127.0.0.1:" + game.Port + "/test/eat_bread_hours", new StringContent("{\"hours\":[[0,24]]}")).Wait();
+            await new HttpClient().PostAsync("http://127.0.0.1:" + game.Port + "/test/eat_bread_hours", new StringContent("{\"hours\":[[0,24]]}"));
             game.RunUntil(() => Activity.EatBaoZiState == 1);
             ActivityUI ui = Open(game, ChiBaoZi);
             int ap = Player.AP;

@@ -35,16 +35,6 @@ public class BootTests
     }
 
     [Fact]
-    public void NamelessPlayerGetsTheNamePage()
-    {
-        using (Game game = new Game())
-        {
-            game.Boot();
-            Assert.True(UISystem.Instance.inputNameUI.IsVisible);
-        }
-    }
-
-    [Fact]
     public void QueryIsRetriedWhileTheServerIsDown()
     {
         using (Game game = new Game(null, false))

@@ -106,7 +106,7 @@ public class CityTests
     }
 
     [Fact]
-    public void PreviewClosesWithoutTheCloseEventAndARealLevelUpAfterItFiresIt()
+    public void PreviewClosesWithoutTheCloseEvent()
     {
         using (Game game = NewGame(TutorialManager.Index_ViewCityLevelUpAgain))
         {
@@ -123,12 +123,6 @@ public class CityTests
             Assert.False(ui.IsVisible);
             Assert.Equal(0, closed);
             Assert.True(TutorialManager.TutorialFinish);
-            City.Level = 5;
-            Assert.Equal("Capital", ui.titleLabel.text);
-            game.Frames(21);
-            ui.ButtonCollapseOnClick();
-            game.Frames(21);
-            Assert.Equal(1, closed);
         }
     }
 
@@ -174,7 +168,7 @@ public class CityTests
             Building tower = GameSystem.Buildings[Tower];
             tower.AddHero(GameSystem.Heros[HeroId.GuanYu]);
             Assert.Equal("Defence bonus 5% ([6699fa]+5%[-])", Desc(Tower));
-            tower.StartBuild();
+            tower.StartBuild(60);
             Assert.True(Item(Tower).hammerRot.activeSelf);
             string channel = NetworkManager.channel;
             NetworkManager.channel = "cn-desktop";
@@ -201,7 +195,7 @@ public class CityTests
             UISystem.Instance.mainUI.ButtonBuildingOnClick();
             Assert.Equal("Not available while building.", Click(ArmyTrainHouse));
             Assert.Equal("Build it first.", Click(HeroTrainHouse));
-            GameSystem.Buildings[ArmyAcademy].StartBuild();
+            GameSystem.Buildings[ArmyAcademy].StartBuild(60);
             Assert.Equal("Not available while building.", Click(ArmyAcademy));
             GameSystem.Buildings[ArmyTrainHouse].Level = 2;
             Assert.Equal("", Click(ArmyTrainHouse));

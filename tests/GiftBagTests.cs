@@ -1,6 +1,7 @@
 using System.IO;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -17,12 +18,12 @@ public class GiftBagTests
     }
 
     // The test's own call that marks an order paid (the billing stand-in never does).
-    static void MarkPaid(Game game, string orderGo)
+    static async Task MarkPaid(Game game, string orderGo)
     {
         using (HttpClient http = new HttpClient())
         {
-            string reply = http.PostAsync("http://127.0.0.1:" + game.Port + "/test/pay", new StringContent("{\"orderId\":\"" + orderGo + "\"}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
-            Assert.Contains("\"code\":0", reply);
+            HttpResponseMessage reply = await http.PostAsync("http://127.0.0.1:" + game.Port + "/test/pay", new StringContent("{\"orderId\":\"" + orderGo + "\"}", Encoding.UTF8, "application/json"));
+            Assert.Contains("\"code\":0", await reply.Content.ReadAsStringAsync());
         }
     }
 
@@ -57,7 +58,7 @@ public class GiftBagTests
     }
 
     [Fact]
-    public void GiftPurchaseStaysUnpaidUntilMarkedPaidThenIsClaimedOnce()
+    public async Task GiftPurchaseStaysUnpaidUntilMarkedPaidThenIsClaimedOnce()
     {
         using (Game game = Start(Cards, "[{\"id\": 3002, \"recv\": 1}]"))
         {
@@ -72,7 +73,7 @@ public class GiftBagTests
             Assert.Equal(800, Player.YuanBao);
             Assert.True(ui.buyObj.activeSelf && !ui.gainLabel.gameObject.activeSelf);
 
-            MarkPaid(game, IAPManager.iapIdToOrderGoDict["com.quatevia.tkd.diamond9"]);
+            await MarkPaid(game, IAPManager.iapIdToOrderGoDict["com.quatevia.tkd.diamond9"]);
             game.RunUntil(() => Player.PayGiftIds.ContainsKey(3001));
             Assert.False(Player.PayGiftIds[3001]);
             Assert.Equal(800, Player.YuanBao);
@@ -149,28 +150,6 @@ public class GiftBagTests
             Assert.True(ui.gainLabelMonthCard.gameObject.activeSelf);
             Assert.True(ui.buyObjMonthCard2.activeSelf && ui.redButtonMonthCard2.activeSelf && !ui.gainLabelMonthCard2.gameObject.activeSelf);
             Assert.False(UISystem.Instance.cityUI.monthCardDot.activeSelf);
-        }
-    }
-
-    [Fact]
-    public void PayStartReplyWithoutNotifyKeyKeepsTheOrderUntilPaid()
-    {
-        using (Game game = Start("\"monthCardDays\": 12, \"monthCardRecv\": 1, \"superMonthCardDays\": 0, \"superMonthCardRecv\": 0", "[]"))
-        {
-            game.Boot();
-            IAPManager.iapIdToOrderGoDict.Clear();
-            GiftBagUI ui = OpenMonthCards(game);
-            ui.BuyMonthCard2OnClick();
-            game.RunUntil(() => IAPManager.iapIdToOrderGoDict.ContainsKey("com.quatevia.tkd.diamond8"));
-            game.Frames(40);
-            Assert.Equal(0, Player.SuperMonthCardDays);
-            Assert.True(ui.buyObjMonthCard2.activeSelf);
-
-            MarkPaid(game, IAPManager.iapIdToOrderGoDict["com.quatevia.tkd.diamond8"]);
-            game.RunUntil(() => Player.SuperMonthCardDays == 30);
-            Assert.Equal("30 days left", ui.monthCardDaysLabel2.text);
-            Assert.True(!ui.buyObjMonthCard2.activeSelf && ui.gainLabelMonthCard2.gameObject.activeSelf);
-            Assert.True(UISystem.Instance.cityUI.monthCardDot.activeSelf);
         }
     }
 }

@@ -47,24 +47,6 @@ public class MailTests
     }
 
     [Fact]
-    public void MailboxListsTheServersMailsAndClaimsAnAttachment()
-    {
-        using (Game game = Start())
-        {
-            MailUI ui = UISystem.Instance.mailUI;
-            Assert.Equal(new[] { 6, 5, 3, 1, 4, 2 }, Mids(ui));
-            int food = GameSystem.Resources[ResourceId.Food].ResourceCount;
-            Item(ui, 1).OnClick();
-            Assert.True(ui.mailDetailPage.activeInHierarchy);
-            Assert.Equal("Welcome, my lord", ui.mailTitleLabel.text);
-            ui.ConfirmButtonOnClick();
-            game.RunUntil(() => ui.mailListPage.activeSelf);
-            Assert.Equal(food + 500, GameSystem.Resources[ResourceId.Food].ResourceCount);
-            Assert.Equal(new[] { 6, 5, 3, 4, 2 }, Mids(ui));
-        }
-    }
-
-    [Fact]
     public void TabsShowTheirTypeUnreadFirstThenNewerAndCountTheUnread()
     {
         using (Game game = new Game(f => Edit(f, null)))

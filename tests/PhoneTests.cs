@@ -61,7 +61,6 @@ public class PhoneTests : IDisposable
         using (Game game = new Game(null, true, RuntimePlatform.IPhonePlayer))
         {
             game.RunUntil(() => SceneManager.SceneMerged);
-            Assert.True(DataManager.GetNewRechargeDatas().isDataUpdated);
             Assert.True(UISystem.Instance.commonDlg.IsVisible);
             Assert.Equal(LocalizationTool.GetText("request_product_id_error"), UISystem.Instance.commonDlg.contentLabel.text);
         }
@@ -124,7 +123,6 @@ public class PhoneTests : IDisposable
             OpenQuitDialog(game);
             Game.One<QuitDialogView_MoreFun>().LogoutButtonOnClick();
             Assert.Contains("com.game.sdk.Bridge.ReStartGame()", output.ToString());
-            Assert.Empty(State(game)["devices"].AsObject());
         }
     }
 

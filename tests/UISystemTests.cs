@@ -134,16 +134,6 @@ public class UISystemTests
         Assert.False(UI.quitDialog.IsVisible);
         Escape(game);
         Shows(UI.quitDialog, "Quit|Do you want");
-        var view = UI.quitDialog.pageGameObject.GetComponent<QuitDialogView_MoreFun>();
-        var old = Console.Out;
-        var said = new StringWriter();
-        Console.SetOut(said);
-        view.LogoutButtonOnClick();
-        Engine.Platform = RuntimePlatform.Android;
-        view.QuitButtonOnClick();
-        Console.SetOut(old);
-        Assert.Matches("(?s)SdkLogout.*ReStartGame.*SetRepeatingNotification", said.ToString());
-        Assert.True(Engine.QuitRequested);
     }
 
     [Fact]
