@@ -6,7 +6,12 @@ public static class Scene
 {
     public static void Build()
     {
-        Engine.RegisterLevel("InitialUIScene", () => AddRoot(typeof(InitialUI)));
+        Engine.RegisterLevel("InitialUIScene", () =>
+        {
+            AddRoot(typeof(InitialUI));
+            // The server label sits on the login page.
+            Nest(InitialUI.Instance.pageGameObject, InitialUI.Instance.currentServerLabel);
+        });
         foreach (string level in SceneManager.GameLevels)
         {
             string name = level;
@@ -23,10 +28,6 @@ public static class Scene
         Engine.RegisterPrefab("Prefab/MailAttachmentItem", typeof(MailAttachmentItem));
         Engine.RegisterPrefab("Prefab/ResourceChangeItem", typeof(ResourceChangeItem));
         Engine.RegisterPrefab("Prefab/SdkSpecial/QuitDialog_MoreFun", typeof(QuitDialogView_MoreFun));
-        foreach (SkillVFX vfx in Enum.GetValues(typeof(SkillVFX)))
-        {
-            Engine.RegisterPrefab("VFX/" + vfx, typeof(ParticleSystem));
-        }
 
         // The first scene's root objects, UISystem before GameManager.
         AddRoot(typeof(NetworkManager));

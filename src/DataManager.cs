@@ -38,7 +38,6 @@ public static class DataManager
     public static ResourceData GetResourceData(int id) { return Find(Datas.Resources.dict, id); }
     public static HeroData GetHeroData(int id) { return Find(Datas.Heros.dict, id); }
     public static SkillData GetSkillData(int id) { return Find(Datas.Skills.dict, id); }
-    public static WorkerData GetWorkerData(int id) { return Find(Datas.Workers.dict, id); }
     public static PropData GetPropData(int id) { return Find(Datas.Props.dict, id); }
     public static VipData GetVipData(int level) { return Find(Datas.Vips.dict, level); }
     public static NewRechargeData GetNewRechargeData(int id) { return Find(Datas.Recharges.dict, id); }

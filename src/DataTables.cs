@@ -55,8 +55,6 @@ namespace SLGSanGuo.DataClass
         public string Effect;
         public float EffectValue;
         public int UpgradeTime;
-        public int NeedCityLevel;
-        public List<Pair<int, int>> Cost;
     }
 
     public class CityLevelData

@@ -173,8 +173,6 @@ public enum DynamicAtlasEnum
 
 public enum SkillVFX
 {
-    Attack = 0,
-    Heal = 1,
 }
 
 public enum sfxClipName

@@ -168,11 +168,7 @@ public class ArmyTests
         Assert.True(attacker.Soldier.Id == SoldierId.Cavalry && attacker.Pos == 1 && attacker.Run);
         Assert.Equal("Cavalry x30 Zhao Yun Infantry x40", Texts(info.soldierLabel, info.heroLabel, info2.soldierLabel));
         Assert.True(info.arrowRed.activeSelf && !info.arrowGreen.activeSelf && info2.arrowGreen.activeSelf);
-        ParticleSystem vfx = VFXManager.GetInstance().GetVFXInstance(SkillVFX.Attack);
-        attacker.vfxs[SkillVFX.Attack] = vfx;
         battle.ButtonBackOnClick();
-        Assert.True(attacker.vfxs.Count == 0 && !vfx.gameObject.activeSelf);
-        Assert.Same(vfx, VFXManager.GetInstance().GetVFXInstance(SkillVFX.Attack));
         Assert.True(UI.mailUI.IsVisible);
     }
 
