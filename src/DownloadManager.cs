@@ -2,7 +2,8 @@
 // data is fetched by AssetManager, so nothing is ever queued here.
 public class DownloadManager
 {
-    public static DownloadManager Instance { get; } = new DownloadManager();
+    private static DownloadManager instance = new DownloadManager();
+    public static DownloadManager Instance { get { return instance; } }
 
     public void Update()
     {

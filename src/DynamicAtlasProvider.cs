@@ -5,7 +5,8 @@ using UnityEngine;
 // Atlases loaded on demand from ArtRes bundles and shared by every prefab that asks.
 public class DynamicAtlasProvider
 {
-    public static DynamicAtlasProvider Instance { get; } = new DynamicAtlasProvider();
+    private static DynamicAtlasProvider instance = new DynamicAtlasProvider();
+    public static DynamicAtlasProvider Instance { get { return instance; } }
 
     private Dictionary<DynamicAtlasEnum, UIAtlas> atlases = new Dictionary<DynamicAtlasEnum, UIAtlas>();
 

@@ -4,7 +4,7 @@ using SimpleJson;
 using SLGSanGuo.DataClass;
 
 // The game model: every building, hero, soldier, resource, worker and prop of the tables, with the
-// player's state from the login reply (see notes/login.md).
+// player's state from the login reply.
 public static class GameSystem
 {
     public static GameState GameState = GameState.Loading;

@@ -14,8 +14,6 @@ public class InitialUI : BaseUI
     void Awake()
     {
         instance = this;
-        // In the scene the server label sits on the login page.
-        currentServerLabel.transform.parent = pageGameObject.transform;
         pageGameObject.SetActive(false);
     }
 

@@ -158,11 +158,9 @@ public class NetworkManager : MonoBehaviour
                 yield return new WaitForSeconds(2f);
                 continue;
             }
-            // A handler that throws loses its message but not the poll.
             foreach (JsonObject message in reply["pushes"] as JsonArray)
             {
-                try { pushHandlers[message["route"].ToString()](message["data"] as JsonObject); }
-                catch (Exception e) { Debug.LogError(e); }
+                pushHandlers[message["route"].ToString()](message["data"] as JsonObject);
             }
         }
     }
