@@ -180,8 +180,8 @@ public class ArmyTests
         BowAnimation bow = battle.bowAnimation;
         // 0.05 s frames: none before 3 s, one after, again at 6 s, none while hidden.
         Func<int, bool> sliding = n => { game.Frames(n); return bow.controlTweenPosition.enabled; };
-        Assert.False(sliding(58) || bow.lightParticle.isPlaying);
-        Assert.True(sliding(6) && bow.lightParticle.isPlaying && bow.panelTweenAlpha.enabled);
+        Assert.False(sliding(58));
+        Assert.True(sliding(6) && bow.panelTweenAlpha.enabled);
         Assert.False(sliding(36));
         Assert.True(sliding(25));
         Assert.False(sliding(30));

@@ -1,4 +1,4 @@
-// Stands in for NGUI's input side: UIInput, UIButtonColor, UIButton, EventDelegate.
+// Stands in for NGUI's input side: UIInput, UIButton, EventDelegate.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,14 +21,10 @@ public class UIInput : MonoBehaviour
     }
 }
 
-public class UIButtonColor : MonoBehaviour
+public class UIButton : MonoBehaviour
 {
     // A property, not a field, so the engine's scene fill leaves it unset.
     public GameObject tweenTarget { get; set; }
-}
-
-public class UIButton : UIButtonColor
-{
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     // What a touch on the button does.

@@ -1,16 +1,10 @@
 // Stands in for NGUI's layout components: UIGrid, UITable, UIScrollView, UIPanel.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public float cellWidth = 100f;
-    public float cellHeight = 100f;
     public bool repositionNow;
 
     void Update()
@@ -22,30 +16,26 @@ public class UIGrid : MonoBehaviour
         }
     }
 
+    // One row of cells 100 wide.
     public void Reposition()
     {
         int i = 0;
         foreach (Transform child in transform)
         {
-            if (!child.gameObject.activeSelf)
+            if (child.gameObject.activeSelf)
             {
-                continue;
+                child.localPosition = new Vector3(i++ * 100f, 0, child.localPosition.z);
             }
-            child.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(i * cellWidth, 0, child.localPosition.z)
-                : new Vector3(0, -i * cellHeight, child.localPosition.z);
-            i++;
         }
     }
 }
 
 public class UITable : MonoBehaviour
 {
-    public enum Sorting { None, Alphabetic, Custom }
+    public enum Sorting { None, Custom }
 
-    public Sorting sorting = Sorting.None;
+    public Sorting sorting;
     public Comparison<Transform> onCustomSort;
-    public float cellHeight = 100f;
     public bool repositionNow;
 
     void Update()
@@ -67,19 +57,17 @@ public class UITable : MonoBehaviour
                 rows.Add(child);
             }
         }
-        if (sorting == Sorting.Custom && onCustomSort != null)
+        if (sorting == Sorting.Custom)
         {
             rows.Sort(onCustomSort);
         }
-        else if (sorting != Sorting.None)
-        {
-            rows = rows.OrderBy(t => t.gameObject.name, StringComparer.Ordinal).ToList();
-        }
+        // One column of rows 100 high.
         for (int i = 0; i < rows.Count; i++)
         {
-            rows[i].localPosition = new Vector3(0, -i * cellHeight, rows[i].localPosition.z);
+            rows[i].localPosition = new Vector3(0, -i * 100f, rows[i].localPosition.z);
             // The children end up in the sorted order, as readers of the table expect.
-            rows[i].SetAsLastSibling();
+            transform.children.Remove(rows[i]);
+            transform.children.Add(rows[i]);
         }
     }
 }

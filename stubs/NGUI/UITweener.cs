@@ -5,7 +5,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut, EaseInBack }
+    public enum Method { Linear, EaseIn, BounceOut, EaseInBack }
 
     public Method method = Method.Linear;
     public float duration = 1f;
@@ -45,9 +45,6 @@ public abstract class UITweener : MonoBehaviour
         switch (method)
         {
             case Method.EaseIn: return f * f;
-            case Method.EaseOut: return 1 - (1 - f) * (1 - f);
-            case Method.EaseInOut: return f < 0.5f ? 2 * f * f : 1 - 2 * (1 - f) * (1 - f);
-            case Method.BounceIn: return 1 - Bounce(1 - f);
             case Method.BounceOut: return Bounce(f);
             case Method.EaseInBack: return f * f * (2.70158f * f - 1.70158f);
             default: return f;
@@ -103,31 +100,28 @@ public class TweenPosition : UITweener
     }
 }
 
+// Nothing sets its from/to, so it runs its time and changes nothing.
 public class TweenAlpha : UITweener
 {
-    public float from = 1f;
-    public float to = 1f;
-    public float value = 1f;
-
     protected override void OnUpdate(float f)
     {
-        value = from + (to - from) * f;
-        UIWidget widget = GetComponent<UIWidget>();
-        if (widget != null)
-        {
-            widget.alpha = value;
-        }
     }
 }
 
 public static class NGUITools
 {
+    // A fresh object with the prefab's component types (their fields filled anew); children are not copied.
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject go = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab) : new GameObject("GameObject");
+        GameObject go = new GameObject(prefab.name + "(Clone)");
+        foreach (Component c in prefab.components)
+        {
+            if (!(c is Transform))
+            {
+                go.AddComponent(c.GetType());
+            }
+        }
         go.transform.parent = parent.transform;
-        go.transform.localPosition = new Vector3(0, 0, 0);
-        go.transform.localScale = new Vector3(1, 1, 1);
         return go;
     }
 }

@@ -3,13 +3,13 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+    public enum Pivot { Center, Left }
 
     public Color color = Color.white;
     public int depth;
     public int width = 100;
     public int height = 100;
-    public Pivot pivot = Pivot.Center;
+    public Pivot pivot;
 
     public float alpha
     {
@@ -20,13 +20,13 @@ public class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-    public enum Effect { None, Shadow, Outline }
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+    public enum Effect { None, Outline }
+    public enum Overflow { ShrinkContent, ResizeFreely }
 
     public string text = "";
     public int fontSize = 16;
-    public Overflow overflowMethod = Overflow.ShrinkContent;
-    public Effect effectStyle = Effect.None;
+    public Overflow overflowMethod;
+    public Effect effectStyle;
     public Color effectColor;
     public int spacingX;
 }
@@ -38,9 +38,10 @@ public class UISprite : UIWidget
     // A property, not a field, so the engine's scene fill leaves it unset.
     public UIAtlas atlas { get; set; }
 
+    // The stand-in atlases carry no art: every sprite is blank, as big as a default widget.
     public UISpriteData GetAtlasSprite()
     {
-        return atlas == null || string.IsNullOrEmpty(spriteName) ? null : atlas.GetSprite(spriteName);
+        return atlas == null || string.IsNullOrEmpty(spriteName) ? null : new UISpriteData { width = 100, height = 100 };
     }
 
     public void MakePixelPerfect()
@@ -56,7 +57,6 @@ public class UISprite : UIWidget
 
 public class UISpriteData
 {
-    public string name;
     public int width;
     public int height;
 }
@@ -82,16 +82,6 @@ public class UIAtlas : MonoBehaviour
             }
             return material ?? (material = new Material((Shader)null));
         }
-    }
-
-    // The stand-in atlases carry no art: every sprite is blank, as big as a default widget.
-    public UISpriteData GetSprite(string name)
-    {
-        if (replacement != null)
-        {
-            return replacement.GetSprite(name);
-        }
-        return new UISpriteData { name = name, width = 100, height = 100 };
     }
 }
 

@@ -23,16 +23,14 @@ namespace SimpleJson
 
     public static class SimpleJson
     {
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         public static T DeserializeObject<T>(string json)
         {
-            object value;
             using (JsonDocument doc = JsonDocument.Parse(json))
             {
-                value = Read(doc.RootElement);
+                return (T)Read(doc.RootElement);
             }
-            return value is T t ? t : JsonSerializer.Deserialize<T>(json, options);
         }
 
         // Values are written by their run-time type: dictionaries as objects, lists as arrays.

@@ -12,30 +12,16 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; internal set; }
-        public int height { get; internal set; }
+        public int width { get; }
+        public int height { get; }
     }
 
+    // Blank: no pixels, nothing to encode.
     public class Texture2D : Texture
     {
-        internal byte[] png = new byte[0];
-
-        // Blank texture; a PNG keeps its bytes and its size from the IHDR header.
-        internal static Texture2D FromBytes(byte[] bytes)
-        {
-            Texture2D t = new Texture2D();
-            if (bytes != null && bytes.Length >= 24 && bytes[0] == 0x89 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G')
-            {
-                t.png = bytes;
-                t.width = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19];
-                t.height = bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23];
-            }
-            return t;
-        }
-
         public byte[] EncodeToPNG()
         {
-            return png;
+            return new byte[0];
         }
     }
 
@@ -77,10 +63,6 @@ namespace UnityEngine
         // Art: a component type gets a carrier object, anything else a blank placeholder named after the path.
         public static T Load<T>(string path) where T : Object
         {
-            if (typeof(T) == typeof(GameObject))
-            {
-                return Load(path) as T;
-            }
             string key = typeof(T).Name + ":" + path;
             if (!Engine.loaded.TryGetValue(key, out Object asset))
             {
@@ -144,10 +126,6 @@ namespace UnityEngine
                     ? value.EnumerateArray().Select(e => e.GetString()) : new[] { value.GetString() };
                 asset = Engine.MakeAsset(name, names.Select(FindType));
             }
-            else if (typeof(Component).IsAssignableFrom(type))
-            {
-                asset = Engine.MakeAsset(name, new[] { type }).GetComponent(type);
-            }
             else if (typeof(Texture).IsAssignableFrom(type))
             {
                 asset = new Texture2D { name = name };
@@ -167,7 +145,7 @@ namespace UnityEngine
             {
                 foreach (Object asset in loadedAssets.Values)
                 {
-                    Destroy(asset is Component c ? c.gameObject : asset);
+                    Destroy(asset);
                 }
             }
             destroyed = true;

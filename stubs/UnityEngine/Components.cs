@@ -27,11 +27,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
         {
             return gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -95,49 +90,23 @@ namespace UnityEngine
             }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public Transform Find(string name)
-        {
-            return children.Find(c => c.name == name);
-        }
-
-        public void SetAsLastSibling()
-        {
-            parentTransform.children.Remove(this);
-            parentTransform.children.Add(this);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToArray().GetEnumerator();
         }
     }
 
+    // Shows nothing: Play has nothing to start.
     public class ParticleSystem : Component
     {
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
+        public bool playOnAwake { get; set; }
 
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
-    public class Collider2D : Behaviour
-    {
-    }
-
-    public class BoxCollider2D : Collider2D
+    public class BoxCollider2D : Behaviour
     {
         public Vector2 center { get; set; }
         public Vector2 size { get; set; }
@@ -145,11 +114,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public string lastClip;
-
         public void PlayOneShot(AudioClip clip)
         {
-            lastClip = clip.name;
             Console.WriteLine("[audio] " + clip.name);
         }
     }

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
         public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "slgsanguo");
-        public static string StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static bool QuitRequested { get; internal set; }
 
         internal static List<Component> all = new List<Component>();
@@ -24,7 +23,6 @@ namespace UnityEngine
         internal static bool assetMode;
         internal static int frame;
         internal static double clock;
-        static readonly List<Type> filling = new List<Type>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static void Update(float deltaTime)
@@ -32,8 +30,6 @@ namespace UnityEngine
             frame++;
             clock += deltaTime;
             Time.deltaTime = deltaTime;
-            Time.time = (float)clock;
-            Time.realtimeSinceStartup = (float)clock;
             keysDown = keysPending;
             keysPending = new HashSet<KeyCode>();
             all.RemoveAll(c => c.destroyed);
@@ -181,14 +177,8 @@ namespace UnityEngine
         // The scene stand-in: null public fields of GameObject/Transform/component type get a child named after the field.
         internal static void Fill(Component c)
         {
-            Type type = c.GetType();
-            filling.Add(type);
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
-                {
-                    continue;
-                }
                 Type ft = f.FieldType;
                 object value = f.GetValue(c);
                 if (ft.IsArray && Fillable(ft.GetElementType()))
@@ -207,31 +197,22 @@ namespace UnityEngine
                         }
                     }
                 }
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Fillable(ft.GetGenericArguments()[0]))
+                else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Fillable(ft.GetGenericArguments()[0]))
                 {
-                    IList list = (IList)value;
-                    if (list == null)
-                    {
-                        list = (IList)Activator.CreateInstance(ft);
-                        f.SetValue(c, list);
-                    }
-                    if (list.Count == 0)
-                    {
-                        list.Add(MakeChild(c, ft.GetGenericArguments()[0], f.Name + "0"));
-                    }
+                    IList list = (IList)Activator.CreateInstance(ft);
+                    list.Add(MakeChild(c, ft.GetGenericArguments()[0], f.Name + "0"));
+                    f.SetValue(c, list);
                 }
                 else if (value == null && Fillable(ft))
                 {
                     f.SetValue(c, MakeChild(c, ft, f.Name));
                 }
             }
-            filling.RemoveAt(filling.Count - 1);
         }
 
         static bool Fillable(Type t)
         {
-            return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !filling.Contains(t)
-                && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour);
+            return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
         }
 
         static object MakeChild(Component owner, Type type, string name)
@@ -246,11 +227,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal bool done;
@@ -273,8 +250,7 @@ namespace UnityEngine
                 done = true;
                 return;
             }
-            if (waitingFor is WWW www && !www.isDone || waitingFor is WaitForSeconds && Engine.clock + 1e-6 < resumeAt
-                || waitingFor is Coroutine other && !other.done)
+            if (waitingFor is WWW www && !www.isDone || waitingFor is WaitForSeconds && Engine.clock + 1e-6 < resumeAt)
             {
                 return;
             }

@@ -145,7 +145,7 @@ namespace UnityEngine
         }
 
         // Calls the method on every script of this object (plugin callbacks arrive this way).
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value)
         {
             foreach (Component c in components.ToArray())
             {
@@ -153,10 +153,6 @@ namespace UnityEngine
                 if (m != null)
                 {
                     Engine.Invoke(c, m, new object[] { value });
-                }
-                else if ((m = Engine.FindMethod(c.GetType(), methodName, 0)) != null)
-                {
-                    Engine.Invoke(c, m, null);
                 }
             }
         }

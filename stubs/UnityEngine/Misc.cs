@@ -32,7 +32,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a = 1f)
+        public Color(float r, float g, float b, float a)
         {
             this.r = r;
             this.g = g;
@@ -42,7 +42,7 @@ namespace UnityEngine
 
         public static Color white
         {
-            get { return new Color(1f, 1f, 1f); }
+            get { return new Color(1f, 1f, 1f, 1f); }
         }
     }
 
@@ -63,7 +63,7 @@ namespace UnityEngine
     {
     }
 
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
 
@@ -94,8 +94,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
     }
 
     public static class Input
@@ -124,7 +122,7 @@ namespace UnityEngine
 
         public static string streamingAssetsPath
         {
-            get { return Engine.StreamingAssetsPath; }
+            get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
         }
 
         public static void LoadLevelAdditive(string name)
@@ -148,57 +146,34 @@ namespace UnityEngine
     // Kept as JSON in persistentDataPath; every Set writes the file.
     public static class PlayerPrefs
     {
-        internal static Dictionary<string, object> prefs;
+        internal static Dictionary<string, int> prefs;
 
         static string FilePath
         {
             get { return Path.Combine(Engine.PersistentDataPath, "PlayerPrefs.json"); }
         }
 
-        static Dictionary<string, object> Prefs
+        static Dictionary<string, int> Prefs
         {
             get
             {
                 if (prefs == null)
                 {
-                    prefs = new Dictionary<string, object>();
-                    if (File.Exists(FilePath))
-                    {
-                        foreach (var p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)))
-                        {
-                            prefs[p.Key] = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : p.Value.GetString();
-                        }
-                    }
+                    prefs = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath)) : new Dictionary<string, int>();
                 }
                 return prefs;
             }
         }
 
-        public static int GetInt(string key, int defaultValue = 0)
+        public static int GetInt(string key, int defaultValue)
         {
-            return Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+            return Prefs.TryGetValue(key, out int v) ? v : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
             Prefs[key] = value;
             Save();
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Prefs[key] = value;
-            Save();
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Prefs.ContainsKey(key);
         }
 
         public static void Save()
@@ -208,21 +183,18 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaClass
     {
-        protected string className;
+        string className;
+
+        public AndroidJavaClass(string className)
+        {
+            this.className = className;
+        }
 
         public void CallStatic(string methodName, params object[] args)
         {
             Console.WriteLine("[android] " + className + "." + methodName + "(" + string.Join(", ", args) + ")");
-        }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className)
-        {
-            this.className = className;
         }
     }
 }

@@ -20,6 +20,7 @@ namespace UnityEngine
         {
         }
 
+        // The server stand-in reads no headers, so none are sent.
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             Task.Run(async () =>
@@ -42,16 +43,6 @@ namespace UnityEngine
                         if (postData != null)
                         {
                             request.Content = new ByteArrayContent(postData);
-                        }
-                        if (headers != null)
-                        {
-                            foreach (var h in headers)
-                            {
-                                if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-                                {
-                                    request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                                }
-                            }
                         }
                         using (HttpResponseMessage response = await client.SendAsync(request))
                         {
@@ -98,7 +89,7 @@ namespace UnityEngine
 
         public Texture2D texture
         {
-            get { return Texture2D.FromBytes(data); }
+            get { return new Texture2D(); }
         }
     }
 }

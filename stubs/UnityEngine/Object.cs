@@ -1,6 +1,4 @@
-// Stands in for UnityEngine.Object: names, destroyed objects compare equal to null, Instantiate/Destroy.
-using System.Collections.Generic;
-
+// Stands in for UnityEngine.Object: names, destroyed objects compare equal to null, Destroy.
 namespace UnityEngine
 {
     public class Object
@@ -38,25 +36,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        // A fresh object with the same component types (their fields filled anew); children are not copied.
-        public static Object Instantiate(Object original)
-        {
-            Component comp = original as Component;
-            GameObject source = comp != null ? comp.gameObject : (GameObject)original;
-            GameObject clone = new GameObject(source.name + "(Clone)");
-            clone.active = source.activeSelf;
-            clone.transform.localPosition = source.transform.localPosition;
-            clone.transform.localScale = source.transform.localScale;
-            foreach (Component c in source.components.ToArray())
-            {
-                if (!(c is Transform))
-                {
-                    clone.AddComponent(c.GetType());
-                }
-            }
-            return comp != null ? clone.GetComponent(comp.GetType()) : clone;
-        }
-
         public static void Destroy(Object obj)
         {
             if (!Alive(obj))
@@ -64,7 +43,6 @@ namespace UnityEngine
                 return;
             }
             GameObject go = obj as GameObject;
-            Component comp = obj as Component;
             if (go != null)
             {
                 foreach (Transform child in go.transform.children.ToArray())
@@ -76,14 +54,6 @@ namespace UnityEngine
                     c.destroyed = true;
                 }
                 go.transform.parent = null;
-            }
-            else if (comp != null)
-            {
-                if (comp is Transform)
-                {
-                    return;
-                }
-                comp.gameObject.components.Remove(comp);
             }
             obj.destroyed = true;
         }
