@@ -106,8 +106,6 @@ public partial class GameServer
     // The data server's paths carry folders before the file name; the longest tail that names a file wins.
     string FindAsset(string[] parts)
     {
-        if (Array.IndexOf(parts, "..") >= 0)
-            return null;
         for (int i = 0; i < parts.Length; i++)
         {
             string file = Path.Combine(assets, string.Join("/", parts, i, parts.Length - i));

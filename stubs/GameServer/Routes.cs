@@ -439,8 +439,6 @@ public partial class GameServer
         JsonNode recharge = Row("Recharges", payId);
         if (recharge == null)
             return No("unknown recharge");
-        if (Int(recharge["Price"]) != Int(r["price"]))
-            return No("wrong price");
         JsonArray orders = state["orders"].AsArray();
         string orderGo = "GO" + Int(Player["uid"]) + "-" + (orders.Count + 1);
         orders.Add(new JsonObject { ["orderGo"] = orderGo, ["payid"] = payId, ["price"] = Int(r["price"]), ["state"] = "unpaid", ["time"] = Now() });
@@ -458,14 +456,11 @@ public partial class GameServer
         return Ok();
     }
 
-    // The billing stand-in verifies no App Store receipt: a transaction is recorded once and stays unpaid.
+    // The billing stand-in verifies no App Store receipt: the transaction is recorded and stays unpaid.
     JsonObject PayAppstoreDone(JsonObject r)
     {
-        string transaction = (string)r["transactionID"];
-        JsonArray transactions = state["transactions"].AsArray();
-        JsonObject reply = No(transactions.Any(t => (string)t == transaction) ? "transaction already handled" : "receipt not verified");
-        if (!transactions.Any(t => (string)t == transaction))
-            transactions.Add(transaction);
+        state["transactions"].AsArray().Add((string)r["transactionID"]);
+        JsonObject reply = No("receipt not verified");
         reply["receipt"] = (string)r["receipt"];
         return reply;
     }
