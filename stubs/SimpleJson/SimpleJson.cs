@@ -15,10 +15,6 @@ namespace SimpleJson
 
     public class JsonArray : List<object>
     {
-        public override string ToString()
-        {
-            return SimpleJson.SerializeObject(this);
-        }
     }
 
     public static class SimpleJson

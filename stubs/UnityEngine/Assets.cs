@@ -122,9 +122,7 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject))
             {
-                IEnumerable<string> names = value.ValueKind == JsonValueKind.Array
-                    ? value.EnumerateArray().Select(e => e.GetString()) : new[] { value.GetString() };
-                asset = Engine.MakeAsset(name, names.Select(FindType));
+                asset = Engine.MakeAsset(name, new[] { FindType(value.GetString()) });
             }
             else if (typeof(Texture).IsAssignableFrom(type))
             {
