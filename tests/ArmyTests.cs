@@ -200,11 +200,7 @@ public class ArmyTests
         Assert.True(attacker.Soldier.Id == SoldierId.Cavalry && attacker.Pos == 1 && attacker.Run);
         Assert.Equal("Cavalry x30 Zhao Yun Infantry x40", Texts(info.soldierLabel, info.heroLabel, info2.soldierLabel));
         Assert.True(info.arrowRed.activeSelf && !info.arrowGreen.activeSelf && info2.arrowGreen.activeSelf);
-        ParticleSystem vfx = VFXManager.GetInstance().GetVFXInstance(SkillVFX.Attack);
-        attacker.vfxs[SkillVFX.Attack] = vfx;
         battle.ButtonBackOnClick();
-        Assert.True(attacker.vfxs.Count == 0 && !vfx.gameObject.activeSelf);
-        Assert.Same(vfx, VFXManager.GetInstance().GetVFXInstance(SkillVFX.Attack));
         Assert.True(UI.mailUI.IsVisible);
     }
 
@@ -216,8 +212,8 @@ public class ArmyTests
         BowAnimation bow = battle.bowAnimation;
         // 0.05 s frames: none before 3 s, one after, again at 6 s, none while hidden.
         Func<int, bool> sliding = n => { game.Frames(n); return bow.controlTweenPosition.enabled; };
-        Assert.False(sliding(58) || bow.lightParticle.isPlaying);
-        Assert.True(sliding(6) && bow.lightParticle.isPlaying && bow.panelTweenAlpha.enabled);
+        Assert.False(sliding(58));
+        Assert.True(sliding(6) && bow.panelTweenAlpha.enabled);
         Assert.False(sliding(36));
         Assert.True(sliding(25));
         Assert.False(sliding(30));

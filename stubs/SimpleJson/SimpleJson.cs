@@ -15,24 +15,18 @@ namespace SimpleJson
 
     public class JsonArray : List<object>
     {
-        public override string ToString()
-        {
-            return SimpleJson.SerializeObject(this);
-        }
     }
 
     public static class SimpleJson
     {
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         public static T DeserializeObject<T>(string json)
         {
-            object value;
             using (JsonDocument doc = JsonDocument.Parse(json))
             {
-                value = Read(doc.RootElement);
+                return (T)Read(doc.RootElement);
             }
-            return value is T t ? t : JsonSerializer.Deserialize<T>(json, options);
         }
 
         // Values are written by their run-time type: dictionaries as objects, lists as arrays.
