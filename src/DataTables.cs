@@ -54,7 +54,6 @@ namespace SLGSanGuo.DataClass
         public int Level;
         public string Effect;
         public float EffectValue;
-        public int UpgradeTime;
     }
 
     public class CityLevelData
