@@ -38,7 +38,6 @@ public enum XiaoChanStyle
 public enum PropId
 {
     RenamingProp = 1,
-    SpeedUpProp = 2,
 }
 
 public enum RenameType

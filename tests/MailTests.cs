@@ -77,7 +77,7 @@ public class MailTests
         {
             MailUI ui = UISystem.Instance.mailUI;
             Assert.Equal(2, ui.UnreadCount);
-            int food = GameSystem.Resources[ResourceId.Food].ResourceCount, yuanbao = Player.YuanBao, props = GameSystem.Props[PropId.SpeedUpProp].PropCount;
+            int food = GameSystem.Resources[ResourceId.Food].ResourceCount, yuanbao = Player.YuanBao, props = GameSystem.Props[(PropId)2].PropCount;
             Item(ui, 1).OnClick();
             Assert.Equal("Claim", ui.confirmButtonLabel.text);
             ui.ConfirmButtonOnClick();
@@ -86,7 +86,7 @@ public class MailTests
             game.RunUntil(() => ui.mailListPage.activeSelf);
             Assert.Equal(food + 500, GameSystem.Resources[ResourceId.Food].ResourceCount);
             Assert.Equal(yuanbao + 50, Player.YuanBao);
-            Assert.Equal(props + 1, GameSystem.Props[PropId.SpeedUpProp].PropCount);
+            Assert.Equal(props + 1, GameSystem.Props[(PropId)2].PropCount);
             Assert.Equal(new[] { 5, 2 }, Mids(ui));
             Assert.Equal(1, ui.UnreadCount);
 
