@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+// UIGrid and UITable: repositionNow lays the children out at the next Update.
+public abstract class UILayoutBase : MonoBehaviour
 {
     public bool repositionNow;
 
@@ -16,8 +17,13 @@ public class UIGrid : MonoBehaviour
         }
     }
 
+    public abstract void Reposition();
+}
+
+public class UIGrid : UILayoutBase
+{
     // One row of cells 100 wide.
-    public void Reposition()
+    public override void Reposition()
     {
         int i = 0;
         foreach (Transform child in transform)
@@ -30,24 +36,14 @@ public class UIGrid : MonoBehaviour
     }
 }
 
-public class UITable : MonoBehaviour
+public class UITable : UILayoutBase
 {
     public enum Sorting { None, Custom }
 
     public Sorting sorting;
     public Comparison<Transform> onCustomSort;
-    public bool repositionNow;
 
-    void Update()
-    {
-        if (repositionNow)
-        {
-            repositionNow = false;
-            Reposition();
-        }
-    }
-
-    public void Reposition()
+    public override void Reposition()
     {
         List<Transform> rows = new List<Transform>();
         foreach (Transform child in transform)
