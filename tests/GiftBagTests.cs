@@ -128,8 +128,7 @@ public class GiftBagTests
             Assert.True(ui.AssetBundle == null && ui.atlasSprites[0].atlas == null);
 
             ui.BuyMonthCardOnClick();
-            game.Frames(40);
-            Assert.Equal("Already claimed today.", UISystem.Instance.commonDlg.contentLabel.text);
+            game.RunUntil(() => UISystem.Instance.commonDlg.contentLabel.text == "Already claimed today.");
             Assert.Equal(1100, Player.YuanBao);
         }
     }

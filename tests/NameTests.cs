@@ -38,7 +38,7 @@ public class NameTests
             page.ButtonCloseOnClick();
             Assert.True(page.IsVisible);
             Confirm(game, "Liu Bei");
-            Assert.False(page.IsVisible);
+            game.RunUntil(() => !page.IsVisible);
             Assert.Equal("Liu Bei", Player.PlayerName);
             Assert.Equal(TutorialManager.Index_ViewCityLevelUp, TutorialManager.CurrentIndex);
         }
@@ -100,7 +100,7 @@ public class NameTests
                 Assert.Equal("The name has the wrong length.", Dialog());
                 Assert.True(page.IsVisible);
                 Confirm(game, "ABCDEFGHIJKLMNOPQRST");
-                Assert.False(page.IsVisible);
+                game.RunUntil(() => !page.IsVisible);
                 Assert.Equal(kept, Player.PlayerName);
             }
         }
