@@ -280,6 +280,11 @@ public class GameManager : MonoBehaviour
             serverInfoReceived = true;
             NetworkManager.Instance.ActiveGame(GameActiveType.Update);
         }
+        else
+        {
+            queryServerAddressFailed = true;
+            queryServerAddressTimer = 2f;
+        }
     }
 
     private void RequestServerInfo()

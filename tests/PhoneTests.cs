@@ -67,10 +67,14 @@ public class PhoneTests : IDisposable
     }
 
     [Fact]
-    public void IPhoneReplacesTheIdfaBeforeGettingTheServerList()
+    public void IPhoneReplacesTheIdfaBeforeGettingTheServerListAndAsksAgainAfterARefusal()
     {
-        using (Game game = new Game(null, true, RuntimePlatform.IPhonePlayer))
+        // The stand-in refuses the replacement while its state has no device table.
+        using (Game game = new Game(f => File.WriteAllText(f, File.ReadAllText(f).Replace("\"devices\": {}", "\"devices\": null")), true, RuntimePlatform.IPhonePlayer))
         {
+            FieldInfo failed = typeof(GameManager).GetField("queryServerAddressFailed", BindingFlags.NonPublic | BindingFlags.Instance);
+            game.RunUntil(() => (bool)failed.GetValue(GameManager.Instance));
+            State(game)["devices"] = new JsonObject();
             game.RunUntil(() => GameManager.Instance.ServerListReceived);
             Assert.Equal("idfa-" + Environment.MachineName, (string)State(game)["devices"][Environment.MachineName]);
         }
