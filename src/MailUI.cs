@@ -571,6 +571,7 @@ public class MailUI : BaseUI
 
         if (NetworkManager.CODE_OK == code)
         {
+            bool wasUnread = !currentMailItem.MailData.read;
             currentMailItem.MailData.read = true;
             
             currentMailItem.RefreshReadState();
@@ -586,7 +587,8 @@ public class MailUI : BaseUI
             UISystem.Instance.preBattleUI.FightCallback(data);
             UISystem.Instance.battleUI.SetPageVisible(true);
 
-            UnreadCount--;
+            if (wasUnread)
+                UnreadCount--;
             if (UnreadCount <= 0 && Event_HasUnreadMail != null)
             {
                 Event_HasUnreadMail(false);
@@ -648,7 +650,7 @@ public class MailUI : BaseUI
 	
 	/// <summary>
 	/// Unread adds 1000, newer adds 100, so unread always sorts first. Example: unread older 1000
-	/// against read newer 100 puts the unread one first. Equal times give the 100 to b.
+	/// against read newer 100 puts the unread one first. Equal times give the 100 to neither.
 	/// </summary>
 	private int SortMailByTimeAndRead(Transform a, Transform b)
 	{
@@ -662,7 +664,7 @@ public class MailUI : BaseUI
 		{
 			scoreA += 100;
 		}
-		else
+		else if (timeB > timeA)
 		{
 			scoreB += 100;
 		}

@@ -120,6 +120,14 @@ public class MailTests
             Assert.Equal(BattleType.Invade, UISystem.Instance.preBattleUI.BattleType);
             Assert.Equal("Cao Cao", UISystem.Instance.preBattleUI.FightData["attacker"].ToString());
             Assert.Equal(3, ui.UnreadCount);
+
+            // Replaying a mail read before leaves the unread count as it was.
+            UISystem.Instance.cityUI.ButtonMailOnClick();
+            game.RunUntil(() => !ui.DataDirty);
+            Item(ui, 4).OnClick();
+            ui.ConfirmButtonOnClick();
+            game.RunUntil(() => UISystem.Instance.preBattleUI.FightData["attacker"].ToString() == "Lu Bu");
+            Assert.Equal(3, ui.UnreadCount);
         }
     }
 
