@@ -80,7 +80,6 @@ public class ActivityItem : MonoBehaviour
         {
             monthCardGroupPurchaseData = value;
             Show(Text("activity_month_card_buyers", value.Count), value.RewardList);
-            SetProgress(Activity.PurchaseMonthCardCount, value.Count);
         }
     }
 
@@ -159,9 +158,12 @@ public class ActivityItem : MonoBehaviour
         progressLabel.text = string.Format("{0}/{1}", Math.Min(num, total), total);
     }
 
-    // Claimable rows get the claim button, claimed rows the received mark.
+    // Claimable rows get the claim button, claimed rows the received mark; a month-card row also
+    // its count of buyers.
     public void RefreshFinishState()
     {
+        if (monthCardGroupPurchaseData != null)
+            SetProgress(Activity.PurchaseMonthCardCount, monthCardGroupPurchaseData.Count);
         ActivityProgress ap = Progress;
         ActivityState state = ap == null ? ActivityState.Start : ap.state;
         receivedMark.SetActive(state == ActivityState.Received);

@@ -529,12 +529,13 @@ public class ActivityUI : BaseUI, IDynamicUIRes
         if (NetworkManager.CODE_OK == code)
         {
             // When the count differs, the page is marked dirty so SwitchToMonthCardPurchase
-            // rebuilds the items with the new count.
+            // rebuilds the items with the new count, now or when the page is next chosen.
             if (Activity.PurchaseMonthCardCount != Convert.ToInt32(data["cnt"]))
             {
                 Activity.PurchaseMonthCardCount = Convert.ToInt32(data["cnt"]);
-                Activity.SetDataDirty((int)currentActivity.ActivityId, true);
-                SwitchToMonthCardPurchase();
+                Activity.SetDataDirty((int)ActivityId.MonthCardGroupPurchase, true);
+                if (currentActivity.ActivityId == ActivityId.MonthCardGroupPurchase)
+                    SwitchToMonthCardPurchase();
             }
         }
     }
@@ -1534,16 +1535,19 @@ public class ActivityUI : BaseUI, IDynamicUIRes
     }
 
     /// <summary>
-    /// The error argument is never checked, so a failed load leaves the bundle null and the Load
-    /// call below throws.
+    /// A failed load leaves the bundle null: the page opens without the atlas, and the next
+    /// opening loads it again.
     /// </summary>
     void BundleRequestFinished(string error, string text, AssetBundle recieveBundle)
     {
         AssetBundle = recieveBundle;
         // The atlas is a prefab named "Activity" inside the bundle. The static sprites take it
         // before AfterLoadAtlas rebinds the dynamic ones.
-        activityAtlas = (assetBundle.Load("Activity", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
-        SetSpriteAtlas(activityAtlas);
+        if (assetBundle != null)
+        {
+            activityAtlas = (assetBundle.Load("Activity", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
+            SetSpriteAtlas(activityAtlas);
+        }
         AfterLoadAtlas();
     }
 

@@ -571,8 +571,11 @@ public class GiftBagUI : BaseUI, IDynamicUIRes
 	void BundleRequestFinished(string error, string text, AssetBundle recieveBundle)
 	{
 		AssetBundle = recieveBundle;
-		activityAtlas = (assetBundle.Load("LessUsed", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
-		SetSpriteAtlas(activityAtlas);
+		if(assetBundle != null)
+		{
+			activityAtlas = (assetBundle.Load("LessUsed", typeof(GameObject)) as GameObject).GetComponent<UIAtlas>();
+			SetSpriteAtlas(activityAtlas);
+		}
 
 		AfterLoadAtlas();
 	}

@@ -91,6 +91,50 @@ public class ActivityTests
     }
 
     [Fact]
+    public void ScreenOpensWithoutItsAtlasWhenTheBundleFailsToLoadAndLoadsItNextTime()
+    {
+        string bundle = Path.Combine(Application.streamingAssetsPath, "ArtRes", ArtResManager.Activity_Res_Path);
+        using (Game game = Play())
+        {
+            ActivityUI ui = UISystem.Instance.activityUI;
+            File.Move(bundle, bundle + ".away");
+            try
+            {
+                UISystem.Instance.cityUI.ButtonActivityOnClick();
+                game.RunUntil(() => ui.IsVisible);
+            }
+            finally
+            {
+                File.Move(bundle + ".away", bundle);
+            }
+            Assert.Null(ui.activityAtlasSprites[0].atlas);
+            ui.CloseOnClick();
+            game.Frames(2);
+            ui.ShowPage(LoginReward);
+            game.RunUntil(() => ui.IsVisible);
+            Assert.NotNull(ui.activityAtlasSprites[0].atlas);
+        }
+    }
+
+    [Fact]
+    public void MonthCardCountReplyAfterLeavingItsPageWaitsForTheNextVisit()
+    {
+        using (Game game = Play())
+        {
+            ActivityUI ui = Open(game, GrowFund);
+            PhoneTests.State(game)["activity"]["purchaseMonthCardCount"] = 50;
+            Open(game, MonthCardGroupPurchase);
+            Open(game, GrowFund);
+            game.RunUntil(() => Activity.PurchaseMonthCardCount == 50);
+            Assert.True(ui.activityPageGrowFund.activeSelf);
+            Assert.False(ui.activityPageMonthCardPurchase.activeSelf);
+            Open(game, MonthCardGroupPurchase);
+            Assert.Equal("50/50", Item(MonthCardGroupPurchase, 2).progressLabel.text);
+            Assert.Equal("Claim", Item(MonthCardGroupPurchase, 2).buttonLabel.text);
+        }
+    }
+
+    [Fact]
     public void StatusRulesPerKind()
     {
         using (Game game = Play(s => s["player"]["monthCheckInDays"] = 1))

@@ -40,6 +40,8 @@ public sealed class Game : IDisposable
         ((System.Collections.IList)typeof(UISystem).GetField("PAGE_STACK", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         // A bundle load cut off by the last game's end would stay pending for good.
         ((System.Collections.IDictionary)typeof(ArtResManager).GetField("pendingLoads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        // A bundle the last game left loaded would be handed out without reading its file.
+        ((System.Collections.IDictionary)typeof(ArtResManager).GetField("loadedBundles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
         Activity.DataDirty.Clear();
         SceneManager.SceneMerged = false;
         NetworkManager.queryServerAddress = "http://127.0.0.1:" + Port;
