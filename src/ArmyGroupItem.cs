@@ -75,9 +75,9 @@ public class ArmyGroupItem : MonoBehaviour
 			soldier.Event_Level_Changed += SoldierLevelUpdate;
 			soldier.Event_MaxSoldierCount_Changed += SoldierNumberUpdate;
 			soldier.Event_ELevel_Changed+=UpdateAll;
+			
+			UpdateAll();
 		}
-		
-		UpdateAll();
 	}
 	
 	public void SelectedStateUpdate()

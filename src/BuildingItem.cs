@@ -33,11 +33,15 @@ public class BuildingItem : MonoBehaviour
                 // House description.
                 if(building.Id == BuildingId.House)
                     Player.Instance.Event_VipLevelChanged -= Vipchanged;
+                // The button a training or academy building added goes with that building.
+                UIButton oldButton = GetComponent<UIButton>();
+                if (oldButton != null)
+                    Destroy(oldButton);
             }
             building = value;
-            Refresh();
             if (building != null)
             {
+                Refresh();
                 building.Event_BuildStart += BuildingBuildStart;
                 building.Event_LevelChanged += BuildingLevelChanged;
                 building.Event_Heros_Changed += HeroChanged;
@@ -51,8 +55,8 @@ public class BuildingItem : MonoBehaviour
                     building.Event_ProduceImpact_Changed += OnImpactChanged;
                 }
 
-                // A UIButton is added each time one of these buildings is assigned. Assigning such
-                // a building again to the same item adds another button and another click handler.
+                // A UIButton is added each time one of these buildings is assigned; the previous
+                // building's button was removed above.
                 if (building.Id == BuildingId.ArmyTrainHouse)
                 {
                     UIButton uiButton = gameObject.AddComponent<UIButton>();
@@ -139,7 +143,7 @@ public class BuildingItem : MonoBehaviour
         hammerRot.SetActive(visible);
     }
     /// <summary>
-    /// This requires building to be non-null. The setter calls it before its own null check.
+    /// This requires building to be non-null.
     /// </summary>
     public void Refresh()
     {

@@ -94,9 +94,10 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            // A destroyed component has left its object, as Unity removes it at the end of the frame.
             foreach (Component c in components)
             {
-                if (type.IsInstanceOfType(c))
+                if (type.IsInstanceOfType(c) && !c.destroyed)
                 {
                     return c;
                 }
