@@ -134,9 +134,6 @@ public class InputNameUI : BaseUI
         }
     }
 
-    /// <summary>
-    /// Any code but OK is ignored here, so the page stays open with no message.
-    /// </summary>
     void UseRenameCardFinish(JsonObject data)
     {
         UnityEngine.Debug.Log("UseRenameCardFinish --------------- " + data.ToString());
@@ -148,6 +145,10 @@ public class InputNameUI : BaseUI
             GameSystem.Props[PropId.RenamingProp].PropCount = System.Convert.ToInt32(data["propNum"]);
             SetPageVisible(false);
             UISystem.ShowDialog(LocalizationTool.GetText("rename_success"), null, ConfirmStyle.NoButton, XiaoChanStyle.normal);
+        }
+        else
+        {
+            UISystem.ShowDialog(data["msg"].ToString(), string.Empty, ConfirmStyle.Yes, XiaoChanStyle.normal);
         }
     }
 
