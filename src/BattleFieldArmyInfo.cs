@@ -59,7 +59,7 @@ public class BattleFieldArmyInfo : MonoBehaviour
     {
         if (NetworkManager.GetChannelName().Contains("english"))
         {
-            Transform damageipcrease = null, damageDecrease = null;
+            Transform damageIncrease = null, damageDecrease = null;
             var labels = GetComponentsInChildren<UILabelLocalization>(true);
             if (labels != null)
             {
@@ -67,7 +67,7 @@ public class BattleFieldArmyInfo : MonoBehaviour
                 {
                     if (label.localizeKey == "damage_increase")
                     {
-                        damageipcrease = label.transform.parent;
+                        damageIncrease = label.transform.parent;
                     }
                     if (label.localizeKey == "damage_decrease")
                     {
@@ -76,9 +76,9 @@ public class BattleFieldArmyInfo : MonoBehaviour
                 }
             }
 
-            if (damageipcrease != null)
+            if (damageIncrease != null)
             {
-                foreach (Transform widget in damageipcrease)
+                foreach (Transform widget in damageIncrease)
                 {
                     var label = widget.GetComponent<UIWidget>();
                     // This assumes every child under these parents has a UIWidget.

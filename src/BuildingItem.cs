@@ -169,13 +169,13 @@ public class BuildingItem : MonoBehaviour
         // text. For example, a 3-character name becomes 3 lines.
         if (!NetworkManager.GetChannelName().Contains("english"))
         {
-            StringBuilder okBut = new StringBuilder();
+            StringBuilder verticalName = new StringBuilder();
             for (int i = 0; i < building.NameText.Length; i++)
             {
-                okBut.Append(building.NameText[i]);
-                okBut.Append('\n');
+                verticalName.Append(building.NameText[i]);
+                verticalName.Append('\n');
             }
-            text = okBut.ToString();
+            text = verticalName.ToString();
         }
         else
         {

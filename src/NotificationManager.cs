@@ -22,7 +22,7 @@ public class NotificationManager
     public static void StartNotification()
     {
         CleanNotification(false);
-        NofiticationEatBaoZi();
+        NotificationEatBaoZi();
         NotificationBuildFinish();
         NotificationAPFull();
     }
@@ -43,7 +43,7 @@ public class NotificationManager
     }
 
 	//吃包子通知，中午，下午，傍晚
-    private static void NofiticationEatBaoZi()
+    private static void NotificationEatBaoZi()
     {
         string message = TextManager.GetText("notification_eat_bao_zi");
 		NotificationMessage(message, 12, true, BaoZiId1);
