@@ -62,13 +62,13 @@ public class CondiEquipmentProducer
                 return c;
             }
         }
-        ConsumingResource c2 = new ConsumingResource();
-        c2.resourceId = id;
+        ConsumingResource created = new ConsumingResource();
+        created.resourceId = id;
         if (add)
         {
-            consumingResourceList.Add(c2);
+            consumingResourceList.Add(created);
         }
-        return c2;
+        return created;
     }
 }
 

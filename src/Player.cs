@@ -185,11 +185,11 @@ public class Player
     }
 
     // A new overlord (upper); the old one is kept for the "left the upper" tip.
-    public static void SetUpper(int id, string upperName)
+    public static void SetUpper(int id, string previousUpperName)
     {
         preUpperId = upperId;
         upperId = id;
-        preUpperName = upperName;
+        preUpperName = previousUpperName;
         Raise(instance.Event_UpperChanged);
     }
 

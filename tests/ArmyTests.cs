@@ -183,10 +183,10 @@ public class ArmyTests
         BattleUI battle = Replay(game);
         BattleArmyItem attacker = battle.attackGrid.GetComponentsInChildren<BattleArmyItem>().Single();
         BattleArmyItem defender = battle.defendGrid.GetComponentsInChildren<BattleArmyItem>().Single();
-        BattleFieldArmyInfo info = attacker.GetComponent<BattleFieldArmyInfo>(), info2 = defender.GetComponent<BattleFieldArmyInfo>();
+        BattleFieldArmyInfo attackerInfo = attacker.GetComponent<BattleFieldArmyInfo>(), defenderInfo = defender.GetComponent<BattleFieldArmyInfo>();
         // The prefab's damage rows, which english channels draw above their neighbours.
         GameObject row = new GameObject();
-        row.transform.parent = info.detail.transform;
+        row.transform.parent = attackerInfo.detail.transform;
         foreach (string key in new[] { "damage_increase", null })
         {
             GameObject label = new GameObject();
@@ -198,8 +198,8 @@ public class ArmyTests
         Assert.Equal(new[] { 4, 4 }, row.GetComponentsInChildren<UILabel>(true).Select(l => l.depth));
         Assert.Equal("Cao Cao VS Liu Bei", battle.titleLabel.text);
         Assert.True(attacker.Soldier.Id == SoldierId.Cavalry && attacker.Pos == 1 && attacker.Run);
-        Assert.Equal("Cavalry x30 Zhao Yun Infantry x40", Texts(info.soldierLabel, info.heroLabel, info2.soldierLabel));
-        Assert.True(info.arrowRed.activeSelf && !info.arrowGreen.activeSelf && info2.arrowGreen.activeSelf);
+        Assert.Equal("Cavalry x30 Zhao Yun Infantry x40", Texts(attackerInfo.soldierLabel, attackerInfo.heroLabel, defenderInfo.soldierLabel));
+        Assert.True(attackerInfo.arrowRed.activeSelf && !attackerInfo.arrowGreen.activeSelf && defenderInfo.arrowGreen.activeSelf);
         battle.ButtonBackOnClick();
         Assert.True(UI.mailUI.IsVisible);
     }
