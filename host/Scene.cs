@@ -14,8 +14,7 @@ public static class Scene
         });
         foreach (string level in SceneManager.GameLevels)
         {
-            string name = level;
-            Engine.RegisterLevel(name, () => new GameObject(name));
+            Engine.RegisterLevel(level, () => new GameObject(level));
         }
 
         Engine.RegisterPrefab("Prefab/ActivitySummaryItem", typeof(ActivitySummaryItem));
