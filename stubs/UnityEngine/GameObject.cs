@@ -94,10 +94,9 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
-            // A destroyed component has left its object, as Unity removes it at the end of the frame.
             foreach (Component c in components)
             {
-                if (type.IsInstanceOfType(c) && !c.destroyed)
+                if (type.IsInstanceOfType(c))
                 {
                     return c;
                 }

@@ -55,6 +55,12 @@ namespace UnityEngine
                 }
                 go.transform.parent = null;
             }
+            // A destroyed component leaves its object (Unity removes it at the end of the frame).
+            Component component = obj as Component;
+            if (component != null)
+            {
+                component.gameObject.components.Remove(component);
+            }
             obj.destroyed = true;
         }
     }
